@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using FreightApp.Models;
+using System.Data;
+
+namespace FreightApp.Controllers
+{
+    public partial class FreightController : Controller
+    {
+        FreightEntities db = new FreightEntities();
+        string[] mon = { "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec" };
+        public string delsal(List<string> ii = null)
+        {
+            string status = "";
+            List<TRANSINVOICE> bb = db.TRANSINVOICE.Where(c => ii.Contains(c.LR_NO)).ToList();
+            List<SALES> sh = db.SALES.Where(c => ii.Contains(c.LR_NO)).ToList();
+            db.SALES.RemoveRange(sh);
+            db.TRANSINVOICE.RemoveRange(bb);
+            db.SaveChanges();
+            return status;
+        }
+
+        public string delbud(string i = null)
+        {
+            string status = "";
+            
+            int idd = Convert.ToInt16(i);
+            SETTINGS ddd=db.SETTINGS.Find(idd);
+            if (ddd != null )
+            {
+                if(ddd.VALUE=="Y"){
+                    status = "Records can not be deleted. You need to Unlock the record to delete the data.";
+                }
+                else{
+                    string yyyr = ddd.NAME.Substring(6, ddd.NAME.Length - 6);
+
+                    List<BUDGET> vv = db.BUDGET.Where(c => c.YEAR == yyyr).ToList();
+                    db.BUDGET.RemoveRange(vv);
+
+                    db.SETTINGS.Remove(ddd);
+                    int count2 = db.SaveChanges();
+                    if (count2 > 0)
+                    {
+                        status = "Successfully deleted all the records";
+                    }
+                }
+              
+            }
+            else
+            {
+                status = "No record found , please try again or check with technical team!";
+            }
+            Session["bdoption"] = "unl";
+            return status;
+        }
+
+
+
+        public string unlkbud(string i = null)
+        {
+            string status = "";
+
+            int idd = Convert.ToInt16(i);
+            SETTINGS ddd = db.SETTINGS.Find(idd);
+            if (ddd != null) 
+            {
+                if (ddd.VALUE == "Y")
+                {
+                    ddd.VALUE = "N";
+                }
+                else 
+                {
+                    ddd.VALUE = "Y";
+                }
+                db.Entry(ddd).State = System.Data.Entity.EntityState.Modified;
+                int count2 = db.SaveChanges();
+                if (count2 > 0)
+                {
+                    if (ddd.VALUE == "Y")
+                    {
+                        status = "Successfully  Locked the records";
+                    }
+                    else
+                    {
+                        status = "Successfully Unlocked the records";
+                    }
+                }
+            }
+            else
+            {
+                status = "No record found , please refresh the page and check again!! ";
+            }
+            Session["bdoption"] = "unl";
+            return status;
+        }
+
+
+
+        public PartialViewResult allBudget(string mmyyy = null)
+        {
+            List <SETTINGS> yore = db.SETTINGS.Where(c => c.NAME.Contains("Budget")).ToList();
+            return PartialView("_allBudget", yore);
+        }
+
+ 
+        public ViewResult Transcred()
+        {
+            List<TRANSLOGIN> hvv = db.TRANSLOGIN.ToList();
+               
+            return View("Transcred",hvv);
+              
+
+        }
+
+
+        public PartialViewResult cost_statement()
+        {
+            List<SALES> su = db.SALES.OrderBy(c => c.BILL_DT).ToList();
+            return PartialView("_cost_statement", su);
+        }
+
+
+        public PartialViewResult sr_index(string mmyyy = null)
+        {
+            List<SALES> lts = new List<SALES>();
+            if(mmyyy==null){
+               
+                if(db.SALES.ToList().Count()==0){
+                     return PartialView("_sr_index", lts);
+
+                }
+                lts = db.SALES.OrderBy(c=>c.BILL_DT).ToList();
+            }
+            else{
+                lts = db.SALES.Where(c=>c.BILL_DT==mmyyy).OrderBy(c => c.BILL_DT).ToList();
+                
+            }
+            List<string> lr = lts.Select(c => c.LR_NO).Distinct().ToList();
+            List<TRANSINVOICE> tss = db.TRANSINVOICE.Where(c => lr.Contains(c.LR_NO)).OrderBy(c=>c.BILL_DT).ToList();
+            List<string> yyy = tss.Select(c => c.LR_NO).ToList();
+            List<SALES> jjj = new List<SALES>();
+            foreach (var l in yyy)
+            {
+                List<SALES> ll = new List<SALES>();
+                ll = lts.Where(c => c.LR_NO == l).ToList();
+                jjj.AddRange(ll);
+            }
+
+            return PartialView("_sr_index", jjj);
+       
+        }
+       
+        
+        public Boolean isDouble(string d)
+        {
+            double dd;
+            var result = double.TryParse(d,out dd);
+
+            return result;
+        }
+
+        public Boolean isLong(string d)
+        {
+            long dd;
+            var result = long.TryParse(d, out dd);
+
+            return result;
+        }
+
+        public Boolean isInt(string d)
+        {
+            int dd;
+            var result = int.TryParse(d, out dd);
+
+            return result;
+        }
+
+    }
+
+}
