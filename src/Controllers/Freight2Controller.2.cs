@@ -10,9 +10,6 @@ using System.Web.Mvc;
 using System.Net.Mail;
 using System.Data.OleDb;
 using System.Web.UI;
-using OfficeOpenXml;
-using CrystalDecisions.Shared.Json;
-using ClosedXML.Excel;
 using System.Web.Razor.Parser.SyntaxTree;
 namespace FreightApp.Controllers
 {

@@ -27,7 +27,7 @@ namespace FreightApp.Controllers
                 TRANSREP t1 = new TRANSREP();
                 t1.VENDOR_ID = g.Vendor;
                 // The carrier name stays null when no transporter row has a matching code.
-                t1.VENDOR = vn.Where(c => c.VEN_CD == g.Vendor).Select(c => c.VEN_NAME).FirstOrDefault();
+                t1.VENDOR = vn.Where(c => c.VEN_CODE == g.Vendor).Select(c => c.VEN_NAME).FirstOrDefault();
                 // Amounts are rounded to whole units before the share is taken, so 2,500 of a
                 // 10,000 total gives 25.00.
                 t1.BILL_AMOUNT = Math.Round(Convert.ToDouble(g.BillingAmount), 0);

@@ -38,7 +38,7 @@ namespace FreightApp.Controllers
 
                     DIESELCOSTREP t1 = new DIESELCOSTREP();
                     t1.VENDOR_ID = t.VENDOR;
-                    t1.VENDOR = vendor.Where(c => c.VEN_CD == t.VENDOR).Select(c => c.VEN_NAME).FirstOrDefault();
+                    t1.VENDOR = vendor.Where(c => c.VEN_CODE == t.VENDOR).Select(c => c.VEN_NAME).FirstOrDefault();
                     t1.BILL_DT = Convert.ToString(t.BILL_DT).Substring(0, 10);
                     t1.STP_CODE = s.SHIP_TO_PARTY;
                     t1.STP_NAME = s.NAME_SHIP_PARTY;

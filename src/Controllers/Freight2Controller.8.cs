@@ -1,5 +1,4 @@
 using FreightApp.Models;
-using FreightApp.Others;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -131,7 +131,7 @@ namespace FreightApp.Controllers
                     double tt = 0;
                     tt = Convert.ToDouble(ss.Sum((c) => c.BOX_QTY));
 
-                    List<CONTRACT_M> contm = cl.Where(c => c.STATE_NM == s.LCN_SHIP_PARTY && c.VEH_TYPE == s.MNS_TRANSTY && c.VENDOR_CODE == s.VENDOR && c.MONTH_YEAR == mony).ToList();
+                    List<CONTRACT_M> contm = cl.Where(c => c.DESTINATION == s.LCN_SHIP_PARTY && c.VEH_NAME == s.MNS_TRANSTY && c.MONTYR == mony).ToList();
                     // With no matching contract, cont_amt stays 0 and every item in the group gets
                     // freight 0.
                     if (contm.Count >= 1)
@@ -209,7 +209,7 @@ namespace FreightApp.Controllers
                             // This lookup has no state filter, so it may take a contract from
                             // another state. The EMP_LS amount comes from the state-filtered
                             // lookup further down.
-                            List<CONTRACT_M> contm = cl.Where(c => c.VEH_TYPE == ss.MNS_TRANSTY && c.VENDOR_CODE == ss.VENDOR && c.MONTH_YEAR == mony).ToList();
+                            List<CONTRACT_M> contm = cl.Where(c => c.VEH_NAME == ss.MNS_TRANSTY && c.MONTYR == mony).ToList();
                             CONTRACT_M cm = getContract(contm, ss.BILL_DT);
 
                             double cont_amtcm = Convert.ToDouble(cm.AMOUNT);
@@ -259,12 +259,11 @@ namespace FreightApp.Controllers
                         double cont_amt = 0;
 
 
-                        // Contract rows marked "DUMMY" are left out of the contract amount.
-                        List<CONTRACT_M> contmm = cl.Where(c => c.STATE_NM == ss.LCN_SHIP_PARTY && c.VEH_TYPE == ss.MNS_TRANSTY && c.VENDOR_CODE == ss.VENDOR && c.MONTH_YEAR == mony && c.REMARKS != "DUMMY").ToList();
+                        List<CONTRACT_M> contmm = cl.Where(c => c.DESTINATION == ss.LCN_SHIP_PARTY && c.VEH_NAME == ss.MNS_TRANSTY && c.MONTYR == mony).ToList();
                         cont_amt = Convert.ToDouble(getContract(contmm, dtt).AMOUNT);
 
 
-                        if (cl.Where(c => c.STATE_NM == ss.LCN_SHIP_PARTY && c.VEH_TYPE == ss.MNS_TRANSTY && c.VENDOR_CODE == ss.VENDOR && c.MONTH_YEAR == mony && c.REMARKS != "DUMMY").Select(c => c.AMOUNT).FirstOrDefault().ToString() == null)
+                        if (cl.Where(c => c.DESTINATION == ss.LCN_SHIP_PARTY && c.VEH_NAME == ss.MNS_TRANSTY && c.MONTYR == mony).Select(c => c.AMOUNT).FirstOrDefault().ToString() == null)
                         {
                             msg = "No data Uploaded...Please check Contract Master for " + tran.LR_NO;
                             delsal(lr_no);
@@ -290,9 +289,9 @@ namespace FreightApp.Controllers
                         }
 
 
-                        // Takes the first KM_M distance for the ship-to location and the loading
-                        // condition, or the default value when none matches.
-                        tran.DIST_KM = lr.Where(c => c.ST_NM_SHIP == ss.LCN_SHIP_PARTY && c.FROM_LCN_COND == ss.FROM_LOC_COND).Select(c => c.KM).FirstOrDefault();
+                        // Takes the first KM_M distance for the ship-to location, or the default
+                        // value when none matches.
+                        tran.DIST_KM = lr.Where(c => c.DESTINATION == ss.LCN_SHIP_PARTY).Select(c => c.KM).FirstOrDefault();
 
 
                         tran.CNTR_AMT = cont_amt;
