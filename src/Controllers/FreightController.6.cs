@@ -445,7 +445,7 @@ namespace FreightApp.Controllers
             {
                 string feedback = str;
                 Session["master"] = "nm";
-                return RedirectToAction("Index", new { feedback });
+                return RedirectToAction("Index", new { msg = feedback });
             }
 
             Session["sroption"] = "sru";

@@ -91,13 +91,13 @@ namespace FreightApp.Controllers
         public PartialViewResult datepick()
         {
             var cl = db.DIESEL_M.OrderBy(c => c.MONTYRDD).ToList();
-            return PartialView("_km_index", cl);
+            return PartialView("_dsl_index", cl);
         }
 
         public PartialViewResult datepick_create()
         {
             DIESEL_M cus = new DIESEL_M();
-            return PartialView("_cust_Create", cus);
+            return PartialView("_dsl_Create", cus);
         }
 
         [HttpPost]
@@ -343,6 +343,36 @@ namespace FreightApp.Controllers
                 msg = "Blanks not allowed";
             }
             Session["master"] = "zm";
+            return RedirectToAction("Index", "Freight", new { msg = msg });
+        }
+
+        [HttpPost]
+        public ActionResult km_Create_save(KM_M cus, string state = null, string zone = null)
+        {
+            string msg = "";
+            if (cus != null && state != null && zone != null)
+            {
+                int state1 = Convert.ToInt32(state);
+                int zone1 = Convert.ToInt32(zone);
+                cus.STATE = db.ZONE_M.Find(state1).STATE;
+                cus.ZONE = db.ZONE_M.Find(zone1).ZONE;
+                cus.ZONE_ID = zone1;
+                db.KM_M.Add(cus);
+                int x = db.SaveChanges();
+                if (x == 0)
+                {
+                    msg = "No record saved ! Please check with your administrator";
+                }
+                else
+                {
+                    msg = " Record saved successfully";
+                }
+            }
+            else
+            {
+                msg = "Blanks not allowed";
+            }
+            Session["master"] = "km";
             return RedirectToAction("Index", "Freight", new { msg = msg });
         }
     }
