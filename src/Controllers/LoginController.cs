@@ -66,7 +66,7 @@ namespace FreightApp.Controllers
                         }
                         else
                         {
-                            return RedirectToAction("Index", "Login", new { msg = user.USERID });
+                            return RedirectToAction("Index", "Login", new { id = user.USERID });
                         }
                     }
                     else

@@ -1,0 +1,123 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace FreightApp.Tests
+{
+    public class AdminTests
+    {
+        /// <summary>The admin creates a user (first password PASSWORD) and gets its user ID.</summary>
+        internal static string CreateUser(Browser admin)
+        {
+            string uid = "u" + Browser.Unique();
+            admin.Post("/Admin/Create", "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/Create")), "USERID", uid, "REGID", "r" + uid);
+            return uid;
+        }
+
+        internal static string IdOf(Browser admin, string uid) =>
+            Regex.Match(admin.Get("/Admin/Index"), uid + "</td>.*?/Admin/Edit/(\\d+)", RegexOptions.Singleline).Groups[1].Value;
+
+        /// <summary>A new user signs in with PASSWORD and sets its own password.</summary>
+        internal static Browser FirstSignIn(string uid, string np)
+        {
+            var b = new Browser();
+            string page = b.SignIn(uid, "PASSWORD");
+            b.Post("/Login/Change_Pass", "idd", Regex.Match(page, "name=\"idd\" value=\"(\\d+)\"").Groups[1].Value, "op", "PASSWORD", "np", np);
+            return b;
+        }
+
+        [Fact]
+        public void GrantedViewIsLinkedOnWelcomeUntilRevoked()
+        {
+            var admin = Browser.Admin();
+            string uid = CreateUser(admin);
+            admin.Post("/Admin/createApp", "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/appIndex")), "APPNAME", "Freight");
+            Assert.Equal("Y", admin.Get("/Admin/chkUniqueApp?app=Freight"));
+            string appId = Regex.Match(admin.Get("/Admin/appIndex"), "Freight</td><td><a href=\"/Admin/createAppV\\?idd=(\\d+)").Groups[1].Value;
+            Assert.Contains("name=\"app_n\" value=\"Freight\"", admin.Get("/Admin/createAppV?idd=" + appId));
+            admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "cust_index");
+            admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "trans_index");
+            Assert.Contains("<li>trans_index</li>", admin.Get("/Admin/createAppV?idd=" + appId));
+
+            Assert.Contains(uid, admin.Get("/Admin/mapUser"));
+            Assert.Equal("Success", admin.Post("/Admin/mapUser_save", "app", "Freight", "usr", uid));
+            Assert.Contains("href=\"/Admin/dashboard?app=Freight\"", admin.Get("/Admin/application_v"));
+            Assert.Contains("value=\"" + uid + ",cust_index,c\"", admin.Get("/Admin/dashboard?app=Freight"));
+            Assert.Equal("Success", admin.Post("/Admin/save_access", "p", uid + ",cust_index,c"));
+            Assert.Contains("<td>" + uid + "</td><td>cust_index</td></tr>", admin.Get("/Admin/dashboard?app=Freight"));
+
+            var user = FirstSignIn(uid, "pw1");
+            string apps = user.SignIn(uid, "pw1");
+            Assert.Equal("/Login/Index/" + uid, user.Url);
+            Assert.Contains("<option>Freight</option>", apps);
+            string welcome = user.Post("/Login/Index", "USERID", uid, "app", "Freight");
+            Assert.Equal("/Freight/Welcome", user.Url);
+            Assert.Contains("href=\"/Freight/cust_index\"", welcome);
+            Assert.DoesNotContain("trans_index", welcome);
+
+            admin.Post("/Admin/save_access", "p", uid + ",cust_index,u");
+            Assert.DoesNotContain("cust_index", user.Get("/Freight/Welcome"));
+        }
+
+        [Fact]
+        public void UsersAreCreatedEditedAndDeleted()
+        {
+            var admin = Browser.Admin();
+            string uid = CreateUser(admin);
+            Assert.Equal("Y", admin.Get("/Admin/chkUniqueUser?flag=userid&userid=" + uid));
+            Assert.Equal("Y", admin.Get("/Admin/chkUniqueUser?flag=regid&userid=r" + uid));
+            string id = IdOf(admin, uid);
+            string edit = admin.Get("/Admin/Edit/" + id);
+            admin.Post("/Admin/Edit/" + id, "__RequestVerificationToken", Browser.Token(edit), "ID", id, "USERID", uid,
+                "PASSWORD", "PASSWORD", "FIRSTPASSWORD", "PASSWORD", "REGID", "x" + uid, "ACTIVESTATUS", "A");
+            Assert.Contains("<td>" + uid + "</td><td>x" + uid + "</td>", admin.Get("/Admin/Index"));
+
+            admin.Post("/Admin/Delete/" + id, "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/Delete/" + id)));
+            Assert.Equal("/Admin/Index", admin.Url);
+            Assert.DoesNotContain(uid, admin.Get("/Admin/Index"));
+            Assert.Equal("N", admin.Get("/Admin/chkUniqueUser?flag=userid&userid=" + uid));
+        }
+
+        [Fact]
+        public void ResetPassAndLoginEditBringBackTheFirstPassword()
+        {
+            var admin = Browser.Admin();
+            string uid = CreateUser(admin), id = IdOf(admin, uid);
+            var b = new Browser();
+            FirstSignIn(uid, "pw1");
+            admin.Get("/Admin/ResetPass/" + uid);
+            Assert.Equal("/Admin/Index", admin.Url);
+            b.SignIn(uid, "PASSWORD");
+            Assert.Equal("/Login/Change_Pass/" + id, b.Url);
+
+            FirstSignIn(uid, "pw2");
+            Assert.Contains("href=\"/Login/Edit/" + id + "\"", admin.Get("/Login/User_List"));
+            Assert.Contains("value=\"r" + uid + "\"", admin.Get("/Login/Edit/" + id));
+            admin.Post("/Login/Edit", "ID", id, "USERID", uid, "REGID", "r" + uid, "ACTIVESTATUS", "A");
+            Assert.Equal("/Login/User_List", admin.Url);
+            b.SignIn(uid, "PASSWORD");
+            Assert.Equal("/Login/Change_Pass/" + id, b.Url);
+        }
+
+        [Fact]
+        public void UsersAreMappedToAppsAndRemoved()
+        {
+            var admin = Browser.Admin();
+            string uid = CreateUser(admin);
+            admin.Post("/Admin/createApp", "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/appIndex")), "APPNAME", "Freight");
+            Assert.Contains(",Freight", admin.Get("/Admin/addAppUser?a=" + uid));
+            string row = "<td>Freight</td><td>" + uid + "</td><td><a href=\"/Admin/mapUser_Delete/(\\d+)\"";
+            Assert.Contains("name=\"APPNAME\"", admin.Get("/Admin/mapUser_Create"));
+            admin.Post("/Admin/mapUser_Create", "USERID", uid, "APPNAME", "Freight");
+            Assert.Equal("/Admin/mapUser", admin.Url);
+            Assert.Matches(row, admin.Get("/Admin/mapUser"));
+            Assert.Equal("Success", admin.Get("/Admin/delAppUser?appname=Freight&username=" + uid));
+            Assert.DoesNotMatch(row, admin.Get("/Admin/mapUser"));
+
+            admin.Post("/Admin/mapUser_save", "app", "Freight", "usr", uid);
+            string id = Regex.Match(admin.Get("/Admin/mapUser"), row).Groups[1].Value;
+            admin.Post("/Admin/mapUser_Delete/" + id, "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/mapUser_Delete/" + id)));
+            Assert.Equal("/Admin/mapUser", admin.Url);
+            Assert.DoesNotMatch(row, admin.Get("/Admin/mapUser"));
+        }
+    }
+}
