@@ -199,7 +199,7 @@ namespace FreightApp.Controllers
 
                         // LCL shipments and invoices starting with "EX" carry no freight on the
                         // transport invoice.
-                        if (ss.VEH_NAME == "LCL" || ss.REF_NO.StartsWith("EX"))
+                        if (ss.MNS_TRANSTY == "LCL" || ss.REF_NO.StartsWith("EX"))
                         {
                             tran.FREIGHT = 0;
                             tran.FREIGHT_T = 0;

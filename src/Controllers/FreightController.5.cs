@@ -130,7 +130,8 @@ namespace FreightApp.Controllers
                 sl.STATUS = "K";
                 db.Entry(sl).State = System.Data.Entity.EntityState.Modified;
 
-                db.Entry(tin).State = System.Data.Entity.EntityState.Modified;
+                if (tin != null)
+                    db.Entry(tin).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
 
