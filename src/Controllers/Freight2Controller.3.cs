@@ -17,7 +17,7 @@ namespace FreightApp.Controllers
         // Reports
         public ActionResult Reports()
         {
-            List<TRANSPORTER_M> l = db.TRANSPORTER_M.ToList(); ViewBag.trns = new SelectList(l, "VEN_NAME", "VEN_NAME");
+            List<TRANSPORTER_M> l = db.TRANSPORTER_M.ToList(); ViewBag.trns = new SelectList(l, "VEN_CODE", "VEN_NAME");
             return View();
         }
 

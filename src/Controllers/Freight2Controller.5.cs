@@ -76,7 +76,7 @@ namespace FreightApp.Controllers
                 Oexcel4.CUST_NAME = item.custname;
                 Oexcel4.DEL_DELAY = item.DelDelay;
                 Oexcel4.NO_VEH = item.Vehcount;
-                Oexcel4.DETNNOVEH = item.detveh;
+                Oexcel4.DETNNOVEH = item.detveh1;
                 Oexcel4.DETPERC = item.Vehcount;
                 // A group from group-by always has at least one row, so this guard keeps the
                 // division defined.

@@ -67,7 +67,7 @@ namespace FreightApp.Controllers
                             foreach (DIESEL_M dm in ds)
                             {
                                 DIESEL d = new DIESEL();
-                                d.MONTYRDD = DateTime.ParseExact(dm.MONTYRDD, "dd/mm/yy", CultureInfo.InvariantCulture);
+                                d.MONTYRDD = DateTime.ParseExact(dm.MONTYRDD, "dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 d.PRICE_D = dm.PRICE_D;
                                 lstdies.Add(d);
                             }
