@@ -9,7 +9,12 @@ export MONO_IOMAP=all
 
 stop() {
     [ -f "$RUN/nginx.pid" ] && nginx -p "$RUN/" -c "$ROOT/nginx.conf" -s stop 2>/dev/null || true
-    [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
+    if [ -f "$RUN/fastcgi.pid" ]; then
+        pid=$(cat "$RUN/fastcgi.pid")
+        kill "$pid" 2>/dev/null || true
+        for i in $(seq 20); do kill -0 "$pid" 2>/dev/null || break; sleep 0.5; done
+        kill -9 "$pid" 2>/dev/null || true
+    fi
     rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid"
 }
 if [ "$1" = stop ]; then stop; exit 0; fi
@@ -39,4 +44,5 @@ for i in $(seq 60); do
     [ "$code" = 200 ] && break
     sleep 2
 done
-echo "FreightApp runs on http://127.0.0.1:8080/ (HTTP $code); stop it with ./start.sh stop"
+if [ "$code" != 200 ]; then echo "FreightApp did not start (HTTP $code); see run/" >&2; exit 1; fi
+echo "FreightApp runs on http://127.0.0.1:8080/; stop it with ./start.sh stop"
