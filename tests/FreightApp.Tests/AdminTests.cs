@@ -53,9 +53,11 @@ namespace FreightApp.Tests
             Assert.Equal("/Freight/Welcome", user.Url);
             Assert.Contains("href=\"/Freight/cust_index\"", welcome);
             Assert.DoesNotContain("trans_index", welcome);
+            Assert.Equal("Success", user.Get("/Admin/get_viewlist1?liid=cust_index"));
 
             admin.Post("/Admin/save_access", "p", uid + ",cust_index,u");
             Assert.DoesNotContain("cust_index", user.Get("/Freight/Welcome"));
+            Assert.Equal("Failed", user.Get("/Admin/get_viewlist1?liid=cust_index"));
         }
 
         [Fact]
