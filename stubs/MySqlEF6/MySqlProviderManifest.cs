@@ -22,13 +22,7 @@ namespace MySqlEF6
             switch (edm.PrimitiveTypeKind)
             {
                 case PrimitiveTypeKind.String:
-                    var fixedLength = storeType.EdmType.Name == "char";
-                    var max = Facet(storeType, "MaxLength");
-                    return max is int n
-                        ? TypeUsage.CreateStringTypeUsage(edm, true, fixedLength, n)
-                        : TypeUsage.CreateStringTypeUsage(edm, true, fixedLength);
-                case PrimitiveTypeKind.Decimal:
-                    return TypeUsage.CreateDecimalTypeUsage(edm, (byte)(Facet(storeType, "Precision") ?? (byte)18), (byte)(Facet(storeType, "Scale") ?? (byte)2));
+                    return TypeUsage.CreateStringTypeUsage(edm, true, false, (int)Facet(storeType, "MaxLength"));
                 case PrimitiveTypeKind.DateTime:
                     return TypeUsage.CreateDateTimeTypeUsage(edm, (byte?)Facet(storeType, "Precision"));
                 default:
@@ -38,25 +32,7 @@ namespace MySqlEF6
 
         public override TypeUsage GetStoreType(TypeUsage edmType)
         {
-            var store = StoreTypeNameToStorePrimitiveType;
-            switch (((PrimitiveType)edmType.EdmType).PrimitiveTypeKind)
-            {
-                case PrimitiveTypeKind.String:
-                    return Facet(edmType, "MaxLength") is int n && n <= 16383
-                        ? TypeUsage.CreateStringTypeUsage(store["varchar"], true, false, n)
-                        : TypeUsage.CreateDefaultTypeUsage(store["longtext"]);
-                case PrimitiveTypeKind.Decimal:
-                    return TypeUsage.CreateDecimalTypeUsage(store["decimal"], (byte)(Facet(edmType, "Precision") ?? (byte)18), (byte)(Facet(edmType, "Scale") ?? (byte)2));
-                case PrimitiveTypeKind.DateTime: return TypeUsage.CreateDefaultTypeUsage(store["datetime"]);
-                case PrimitiveTypeKind.Boolean: return TypeUsage.CreateDefaultTypeUsage(store["bool"]);
-                case PrimitiveTypeKind.Byte: return TypeUsage.CreateDefaultTypeUsage(store["tinyint"]);
-                case PrimitiveTypeKind.Int16: return TypeUsage.CreateDefaultTypeUsage(store["smallint"]);
-                case PrimitiveTypeKind.Int32: return TypeUsage.CreateDefaultTypeUsage(store["int"]);
-                case PrimitiveTypeKind.Int64: return TypeUsage.CreateDefaultTypeUsage(store["bigint"]);
-                case PrimitiveTypeKind.Single: return TypeUsage.CreateDefaultTypeUsage(store["float"]);
-                case PrimitiveTypeKind.Double: return TypeUsage.CreateDefaultTypeUsage(store["double"]);
-                default: throw new NotSupportedException("No MariaDB store type for " + edmType.EdmType.Name);
-            }
+            throw new NotSupportedException("MySqlEF6 maps no EDM type to a store type: it serves database-first models only.");
         }
 
         /// <summary>A facet's value, or null when it is absent, unbounded or unset.</summary>

@@ -21,11 +21,8 @@ namespace MySqlEF6
         static readonly Dictionary<PrimitiveTypeKind, DbType> DbTypes = new Dictionary<PrimitiveTypeKind, DbType>
         {
             { PrimitiveTypeKind.String, DbType.String }, { PrimitiveTypeKind.Int32, DbType.Int32 },
-            { PrimitiveTypeKind.Int64, DbType.Int64 }, { PrimitiveTypeKind.Int16, DbType.Int16 },
-            { PrimitiveTypeKind.Byte, DbType.Byte }, { PrimitiveTypeKind.Double, DbType.Double },
-            { PrimitiveTypeKind.Single, DbType.Single }, { PrimitiveTypeKind.Decimal, DbType.Decimal },
-            { PrimitiveTypeKind.DateTime, DbType.DateTime }, { PrimitiveTypeKind.Boolean, DbType.Boolean },
-            { PrimitiveTypeKind.Guid, DbType.Guid }, { PrimitiveTypeKind.Binary, DbType.Binary },
+            { PrimitiveTypeKind.Int64, DbType.Int64 }, { PrimitiveTypeKind.Double, DbType.Double },
+            { PrimitiveTypeKind.DateTime, DbType.DateTime },
         };
 
         protected override string GetDbProviderManifestToken(DbConnection connection)

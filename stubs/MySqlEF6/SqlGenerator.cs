@@ -9,8 +9,8 @@ using System.Linq;
 namespace MySqlEF6
 {
     /// <summary>
-    /// Writes one command tree as MariaDB SQL. Each query level is one SELECT that Filter, Sort, Project,
-    /// Limit and Skip fold into while the meaning holds; otherwise the level so far becomes a derived
+    /// Writes one command tree as MariaDB SQL. Each query level is one SELECT that Filter, Sort, Project
+    /// and Limit fold into while the meaning holds; otherwise the level so far becomes a derived
     /// table. (MariaDB drops ORDER BY inside a derived table without LIMIT, so ORDER BY must stay outermost.)
     /// Numbers and booleans are inlined; every other constant becomes a parameter in <see cref="Constants"/>.
     /// </summary>
@@ -26,7 +26,7 @@ namespace MySqlEF6
         /// <summary>One SELECT being built. Columns null means every column of From.</summary>
         class Select
         {
-            public string From, Alias, Where, GroupBy, OrderBy, Limit, Offset;
+            public string From, Alias, Where, OrderBy, Limit;
             public List<string> Columns;
             public bool Distinct;
 
@@ -41,22 +41,13 @@ namespace MySqlEF6
                 return "SELECT " + (Distinct ? "DISTINCT " : "") + (Columns == null ? "*" : string.Join(", ", Columns))
                     + " FROM " + From
                     + (Where == null ? "" : " WHERE " + Where)
-                    + (GroupBy == null ? "" : " GROUP BY " + GroupBy)
                     + (OrderBy == null ? "" : " ORDER BY " + OrderBy)
-                    + (Limit == null ? (Offset == null ? "" : " LIMIT 18446744073709551615") : " LIMIT " + Limit)
-                    + (Offset == null ? "" : " OFFSET " + Offset);
+                    + (Limit == null ? "" : " LIMIT " + Limit);
             }
         }
 
         public readonly List<Constant> Constants = new List<Constant>();
         readonly Dictionary<string, Select> variables = new Dictionary<string, Select>();
-        int wraps;
-
-        static readonly Dictionary<string, string> FunctionNames = new Dictionary<string, string>
-        {
-            { "Length", "CHAR_LENGTH" }, { "ToUpper", "UPPER" }, { "ToLower", "LOWER" }, { "IndexOf", "LOCATE" },
-            { "CurrentDateTime", "NOW" }, { "Ceiling", "CEILING" },
-        };
 
         public string Generate(DbCommandTree tree)
         {
@@ -69,10 +60,8 @@ namespace MySqlEF6
                     var sql = "INSERT INTO " + Target(insert.Target)
                         + " (" + string.Join(", ", sets.Select(s => Expression(s.Property))) + ")"
                         + " VALUES (" + string.Join(", ", sets.Select(s => Expression(s.Value))) + ")";
-                    return insert.Returning == null ? sql : sql + " RETURNING " + string.Join(", ", Row(insert.Returning));
+                    return sql + " RETURNING " + string.Join(", ", Row(insert.Returning));
                 case DbUpdateCommandTree update:
-                    if (update.Returning != null)
-                        throw new NotSupportedException("MySqlEF6: store-generated values on update");
                     return "UPDATE " + Target(update.Target) + " SET "
                         + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(s => Expression(s.Property) + " = " + Expression(s.Value)))
                         + " WHERE " + Expression(update.Predicate);
@@ -90,7 +79,7 @@ namespace MySqlEF6
         static string Table(DbExpression scan)
         {
             var set = ((DbScanExpression)scan).Target as EntitySet;
-            return Quote(set.Table ?? set.Name);
+            return Quote(set.Table);
         }
 
         /// <summary>The table a DML tree changes; its columns are written bare.</summary>
@@ -125,7 +114,7 @@ namespace MySqlEF6
         /// <summary>Does s shape its rows (project, distinct, group, cut) so that a consumer cannot fold in?</summary>
         static bool Shaped(Select s)
         {
-            return s.Columns != null || s.Distinct || s.Limit != null || s.Offset != null;
+            return s.Columns != null || s.Distinct || s.Limit != null;
         }
 
         Select Relation(DbExpression e)
@@ -136,11 +125,8 @@ namespace MySqlEF6
                 case DbExpressionKind.Scan:
                     return new Select { From = Table(e) };
                 case DbExpressionKind.NewInstance:
-                    // The one-row table EF puts under Any() and the like.
-                    var rows = ((DbNewInstanceExpression)e).Arguments;
-                    if (rows.Count == 1)
-                        return new Select { From = "(SELECT " + (rows[0] is DbNewInstanceExpression ? string.Join(", ", Row(rows[0])) : Expression(rows[0]) + " AS `X`") + ")" };
-                    break;
+                    // The one-row table EF puts under a query it knows is empty (Contains on an empty list).
+                    return new Select { From = "(SELECT " + Expression(((DbNewInstanceExpression)e).Arguments[0]) + " AS `X`)" };
                 case DbExpressionKind.Filter:
                     var filter = (DbFilterExpression)e;
                     s = Input(filter.Input.Expression, filter.Input.VariableName, Shaped);
@@ -152,28 +138,18 @@ namespace MySqlEF6
                     s = Input(sort.Input.Expression, sort.Input.VariableName, Shaped);
                     s.OrderBy = Order(sort.SortOrder);
                     return s;
-                case DbExpressionKind.Skip:
-                    var skip = (DbSkipExpression)e;
-                    s = Input(skip.Input.Expression, skip.Input.VariableName, Shaped);
-                    s.OrderBy = Order(skip.SortOrder);
-                    s.Offset = Expression(skip.Count);
-                    return s;
                 case DbExpressionKind.Limit:
                     var limit = (DbLimitExpression)e;
                     s = Relation(limit.Argument);
-                    if (s.Limit != null)
-                        s = Wrap(s, "Wrap" + ++wraps);
                     s.Limit = Expression(limit.Limit);
                     return s;
                 case DbExpressionKind.Project:
                     var project = (DbProjectExpression)e;
                     s = Input(project.Input.Expression, project.Input.VariableName, x => x.Columns != null || x.Distinct);
-                    s.Columns = project.Projection is DbNewInstanceExpression ? Row(project.Projection) : new List<string> { Expression(project.Projection) + " AS `C1`" };
+                    s.Columns = Row(project.Projection);
                     return s;
                 case DbExpressionKind.Distinct:
                     s = Relation(((DbDistinctExpression)e).Argument);
-                    if (s.Distinct || s.Limit != null || s.Offset != null)
-                        s = Wrap(s, "Wrap" + ++wraps);
                     s.Distinct = true;
                     s.OrderBy = null;
                     return s;
@@ -182,22 +158,17 @@ namespace MySqlEF6
                     s = Input(group.Input.Expression, group.Input.VariableName, Shaped);
                     variables[group.Input.GroupVariableName] = s;
                     var names = ((RowType)((CollectionType)group.ResultType.EdmType).TypeUsage.EdmType).Properties;
-                    var keys = group.Keys.Select(Expression).ToList();
-                    s.Columns = keys.Select((k, i) => k + " AS " + Quote(names[i].Name))
-                        .Concat(group.Aggregates.Select((a, i) => Aggregate(a) + " AS " + Quote(names[keys.Count + i].Name))).ToList();
-                    s.GroupBy = keys.Count == 0 ? null : string.Join(", ", keys);
+                    s.Columns = group.Aggregates.Select((a, i) => Aggregate(a) + " AS " + Quote(names[i].Name)).ToList();
                     s.OrderBy = null;
                     return s;
             }
             throw new NotSupportedException("MySqlEF6: query expression " + e.ExpressionKind);
         }
 
-        /// <summary>ORDER BY keys; constant keys are left out (MariaDB reads ORDER BY 1 as a column number).</summary>
+        /// <summary>ORDER BY keys.</summary>
         string Order(IEnumerable<DbSortClause> keys)
         {
-            var list = keys.Where(k => !(k.Expression is DbConstantExpression))
-                .Select(k => Expression(k.Expression) + (k.Ascending ? " ASC" : " DESC")).ToList();
-            return list.Count == 0 ? null : string.Join(", ", list);
+            return string.Join(", ", keys.Select(k => Expression(k.Expression) + (k.Ascending ? " ASC" : " DESC")));
         }
 
         List<string> Row(DbExpression e)
@@ -209,26 +180,15 @@ namespace MySqlEF6
 
         string Aggregate(DbAggregate aggregate)
         {
-            var f = aggregate as DbFunctionAggregate;
-            if (f == null || f.Arguments.Count != 1)
-                throw new NotSupportedException("MySqlEF6: aggregate " + aggregate.GetType().Name);
-            var name = f.Function.Name == "BigCount" ? "COUNT" : f.Function.Name.ToUpperInvariant();
-            var sql = name + "(" + (f.Distinct ? "DISTINCT " : "") + Expression(f.Arguments[0]) + ")";
-            // SUM of integers is DECIMAL in MariaDB; the reader wants an integer back.
-            return name == "SUM" && IsInteger(f.ResultType) ? "CAST(" + sql + " AS SIGNED)" : sql;
+            var f = (DbFunctionAggregate)aggregate;
+            return f.Function.Name.ToUpperInvariant() + "(" + Expression(f.Arguments[0]) + ")";
         }
 
-        static bool IsInteger(TypeUsage type)
-        {
-            var kind = (type.EdmType as PrimitiveType)?.PrimitiveTypeKind;
-            return kind == PrimitiveTypeKind.Int16 || kind == PrimitiveTypeKind.Int32 || kind == PrimitiveTypeKind.Int64 || kind == PrimitiveTypeKind.Byte;
-        }
-
-        /// <summary>A comparison, AND/OR, or arithmetic (which EF keeps as an argument list).</summary>
+        /// <summary>A comparison or AND/OR.</summary>
         string Binary(DbExpression e, string op)
         {
-            var args = e is DbBinaryExpression b ? new[] { b.Left, b.Right } : ((DbArithmeticExpression)e).Arguments.ToArray();
-            return "(" + Expression(args[0]) + " " + op + " " + Expression(args[1]) + ")";
+            var b = (DbBinaryExpression)e;
+            return "(" + Expression(b.Left) + " " + op + " " + Expression(b.Right) + ")";
         }
 
         string Expression(DbExpression e)
@@ -237,9 +197,7 @@ namespace MySqlEF6
             {
                 case DbExpressionKind.Property:
                     var property = (DbPropertyExpression)e;
-                    if (property.Instance is DbVariableReferenceExpression v)
-                        return variables[v.VariableName].Column(property.Property.Name);
-                    break;
+                    return variables[((DbVariableReferenceExpression)property.Instance).VariableName].Column(property.Property.Name);
                 case DbExpressionKind.Constant:
                     return Inline(((DbConstantExpression)e).Value) ?? AddConstant(e.ResultType, ((DbConstantExpression)e).Value);
                 case DbExpressionKind.ParameterReference:
@@ -247,42 +205,29 @@ namespace MySqlEF6
                 case DbExpressionKind.Null:
                     return "NULL";
                 case DbExpressionKind.Equals: return Binary(e, "=");
-                case DbExpressionKind.NotEquals: return Binary(e, "<>");
-                case DbExpressionKind.LessThan: return Binary(e, "<");
                 case DbExpressionKind.LessThanOrEquals: return Binary(e, "<=");
-                case DbExpressionKind.GreaterThan: return Binary(e, ">");
                 case DbExpressionKind.GreaterThanOrEquals: return Binary(e, ">=");
                 case DbExpressionKind.And: return Binary(e, "AND");
                 case DbExpressionKind.Or: return Binary(e, "OR");
-                case DbExpressionKind.Plus: return Binary(e, "+");
-                case DbExpressionKind.Minus: return Binary(e, "-");
-                case DbExpressionKind.Multiply: return Binary(e, "*");
-                case DbExpressionKind.Divide: return Binary(e, IsInteger(e.ResultType) ? "DIV" : "/");
-                case DbExpressionKind.Modulo: return Binary(e, "%");
-                case DbExpressionKind.UnaryMinus:
-                    return "(- " + Expression(((DbArithmeticExpression)e).Arguments[0]) + ")";
                 case DbExpressionKind.Not:
                     return "(NOT " + Expression(((DbNotExpression)e).Argument) + ")";
                 case DbExpressionKind.IsNull:
                     return "(" + Expression(((DbIsNullExpression)e).Argument) + " IS NULL)";
                 case DbExpressionKind.Like:
                     var like = (DbLikeExpression)e;
-                    var escape = like.Escape is DbConstantExpression c && c.Value is string s && s.Length == 1 && s != "'" && s != "\\"
-                        ? "'" + s + "'" : like.Escape is DbNullExpression ? null : Expression(like.Escape);
+                    var escape = like.Escape is DbConstantExpression c ? "'" + c.Value + "'" : null;
                     return "(" + Expression(like.Argument) + " LIKE " + Expression(like.Pattern) + (escape == null ? "" : " ESCAPE " + escape) + ")";
                 case DbExpressionKind.In:
                     var @in = (DbInExpression)e;
                     return "(" + Expression(@in.Item) + " IN (" + string.Join(", ", @in.List.Select(Expression)) + "))";
                 case DbExpressionKind.Cast:
-                    return "CAST(" + Expression(((DbCastExpression)e).Argument) + " AS " + CastType(e.ResultType) + ")";
+                    return "CAST(" + Expression(((DbCastExpression)e).Argument) + " AS CHAR)";
                 case DbExpressionKind.Case:
                     var @case = (DbCaseExpression)e;
                     return "(CASE" + string.Concat(@case.When.Select((w, i) => " WHEN " + Expression(w) + " THEN " + Expression(@case.Then[i])))
                         + " ELSE " + Expression(@case.Else) + " END)";
                 case DbExpressionKind.Function:
                     return Function((DbFunctionExpression)e);
-                case DbExpressionKind.IsEmpty:
-                    return "(NOT EXISTS (" + Relation(((DbIsEmptyExpression)e).Argument).Sql() + "))";
             }
             throw new NotSupportedException("MySqlEF6: expression " + e.ExpressionKind);
         }
@@ -292,12 +237,10 @@ namespace MySqlEF6
             switch (value)
             {
                 case bool b: return b ? "1" : "0";
-                case int _: case long _: case short _: case byte _: case decimal _:
+                case int _: case long _:
                     return Convert.ToString(value, CultureInfo.InvariantCulture);
                 case double d when !double.IsNaN(d) && !double.IsInfinity(d):
                     return d.ToString("R", CultureInfo.InvariantCulture);
-                case float f when !float.IsNaN(f) && !float.IsInfinity(f):
-                    return f.ToString("R", CultureInfo.InvariantCulture);
             }
             return null;
         }
@@ -309,33 +252,10 @@ namespace MySqlEF6
             return "@" + name;
         }
 
-        static string CastType(TypeUsage type)
-        {
-            switch (((PrimitiveType)type.EdmType).PrimitiveTypeKind)
-            {
-                case PrimitiveTypeKind.Boolean: case PrimitiveTypeKind.Byte: case PrimitiveTypeKind.Int16:
-                case PrimitiveTypeKind.Int32: case PrimitiveTypeKind.Int64:
-                    return "SIGNED";
-                case PrimitiveTypeKind.Single: case PrimitiveTypeKind.Double: return "DOUBLE";
-                case PrimitiveTypeKind.Decimal: return "DECIMAL(65, 10)";
-                case PrimitiveTypeKind.DateTime: return "DATETIME";
-                case PrimitiveTypeKind.String: return "CHAR";
-            }
-            throw new NotSupportedException("MySqlEF6: cast to " + type.EdmType.Name);
-        }
-
-        /// <summary>EDM canonical functions by their MariaDB names; string tests written out.</summary>
+        /// <summary>An EDM canonical function by its MariaDB name.</summary>
         string Function(DbFunctionExpression f)
         {
-            var args = f.Arguments.Select(Expression).ToList();
-            switch (f.Function.Name)
-            {
-                case "Contains": return "(LOCATE(" + args[1] + ", " + args[0] + ") > 0)";
-                case "StartsWith": return "(LEFT(" + args[0] + ", CHAR_LENGTH(" + args[1] + ")) = " + args[1] + ")";
-                case "EndsWith": return "(RIGHT(" + args[0] + ", CHAR_LENGTH(" + args[1] + ")) = " + args[1] + ")";
-            }
-            var name = FunctionNames.TryGetValue(f.Function.Name, out var n) ? n : f.Function.Name.ToUpperInvariant();
-            return name + "(" + string.Join(", ", args) + ")";
+            return f.Function.Name.ToUpperInvariant() + "(" + string.Join(", ", f.Arguments.Select(Expression)) + ")";
         }
     }
 }
