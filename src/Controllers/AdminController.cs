@@ -66,7 +66,6 @@ namespace FreightApp.Controllers
                 {
                     op += ',' + i;
                 }
-                string s = op.Substring(0, 1);
                 
             }
             
@@ -250,7 +249,7 @@ namespace FreightApp.Controllers
                     {
                         if (x.APP_VIEW == null || x.APP_VIEW == "")
                         {
-                            app = LAPP.First();
+                            app = x;
                             app.APP_VIEW = app_v;
                             db.Entry(app).State = EntityState.Modified;
                             db.SaveChanges();

@@ -147,7 +147,7 @@ namespace FreightApp.Controllers
         {
             string fs = "Fail";
             string ses = Session["userid"].ToString();
-            if (ses != null || ses != "" || id != null || id != "" || repdt != null || repdt != "" || unldt != null || unldt != "")
+            if (ses != null && ses != "" && id != null && id != "" && repdt != null && repdt != "" && unldt != null && unldt != "")
             {
                 long idd = Convert.ToInt32(id);
                 

@@ -185,7 +185,7 @@ namespace FreightApp.Controllers
                     foreach (TRANSINVOICE item in lr)
                     {
                         sw.WriteLine(string.Format(@"""{0}"",""{1}"",""{2}"",""{3}"",""{4}"",""{5}"",""{6}"",""{7}"",""{8}"",""{9}""",
-                                                      item.TRANS_NAME, item.TRANS_NAME, item.REP_DT, item.UNL_DT, item.STATUS, item.UPDATED_BY, item.UPDATED_DT, item.NOTE,item.LR_NO,item.BILL_DT));
+                                                      item.VENDOR, item.TRANS_NAME, item.REP_DT, item.UNL_DT, item.STATUS, item.UPDATED_BY, item.UPDATED_DT, item.NOTE,item.LR_NO,item.BILL_DT));
                     }
                 }
             }

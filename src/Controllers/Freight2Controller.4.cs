@@ -31,7 +31,7 @@ namespace FreightApp.Controllers
                 // Amounts are rounded to whole units before the share is taken, so 2,500 of a
                 // 10,000 total gives 25.00.
                 t1.BILL_AMOUNT = Math.Round(Convert.ToDouble(g.BillingAmount), 0);
-                t1.UNBILL = Convert.ToDouble(inv.Where(c => c.VENDOR == g.Vendor).Select(c => c.FREIGHT_T).Sum());
+                t1.UNBILL = Convert.ToDouble(inv.Where(c => c.VENDOR == g.Vendor && c.STATUS != "K").Select(c => c.FREIGHT_T).Sum());
                 t1.DEL_DELAY = Convert.ToInt32(g.DelDelay);
                 t1.NO_VEH = g.Vehcount;
                 // Guards the share calculation so an empty or zero-billed range gives 0% instead

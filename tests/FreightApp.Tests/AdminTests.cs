@@ -31,12 +31,16 @@ namespace FreightApp.Tests
             var admin = Browser.Admin();
             string uid = CreateUser(admin);
             admin.Post("/Admin/createApp", "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/appIndex")), "APPNAME", "Freight");
-            Assert.Equal("Y", admin.Get("/Admin/chkUniqueApp?app=Freight"));
+            Assert.Equal("Y", admin.Submit(admin.Get("/Admin/appIndex"), "chkUniqueApp", "app", "Freight"));
             string appId = Regex.Match(admin.Get("/Admin/appIndex"), "Freight</td><td><a href=\"/Admin/createAppV\\?idd=(\\d+)").Groups[1].Value;
             Assert.Contains("name=\"app_n\" value=\"Freight\"", admin.Get("/Admin/createAppV?idd=" + appId));
             admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "cust_index");
+            // A view saved after an empty one takes the empty one's place, not the first view's.
+            admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "");
             admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "trans_index");
-            Assert.Contains("<li>trans_index</li>", admin.Get("/Admin/createAppV?idd=" + appId));
+            string views = admin.Get("/Admin/createAppV?idd=" + appId);
+            Assert.Contains("<li>cust_index</li>", views);
+            Assert.Contains("<li>trans_index</li>", views);
 
             Assert.Contains(uid, admin.Get("/Admin/mapUser"));
             Assert.Equal("Success", admin.Post("/Admin/mapUser_save", "app", "Freight", "usr", uid));
@@ -65,8 +69,9 @@ namespace FreightApp.Tests
         {
             var admin = Browser.Admin();
             string uid = CreateUser(admin);
-            Assert.Equal("Y", admin.Get("/Admin/chkUniqueUser?flag=userid&userid=" + uid));
-            Assert.Equal("Y", admin.Get("/Admin/chkUniqueUser?flag=regid&userid=r" + uid));
+            string Taken(string flag, string userid) => admin.Submit(admin.Get("/Admin/Create"), "chkUniqueUser", "userid", userid, "flag", flag);
+            Assert.Equal("Y", Taken("userid", uid));
+            Assert.Equal("Y", Taken("regid", "r" + uid));
             string id = IdOf(admin, uid);
             string edit = admin.Get("/Admin/Edit/" + id);
             admin.Post("/Admin/Edit/" + id, "__RequestVerificationToken", Browser.Token(edit), "ID", id, "USERID", uid,
@@ -76,7 +81,7 @@ namespace FreightApp.Tests
             admin.Post("/Admin/Delete/" + id, "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/Delete/" + id)));
             Assert.Equal("/Admin/Index", admin.Url);
             Assert.DoesNotContain(uid, admin.Get("/Admin/Index"));
-            Assert.Equal("N", admin.Get("/Admin/chkUniqueUser?flag=userid&userid=" + uid));
+            Assert.Equal("N", Taken("userid", uid));
         }
 
         [Fact]
@@ -92,7 +97,8 @@ namespace FreightApp.Tests
             Assert.Equal("/Login/Change_Pass/" + id, b.Url);
 
             FirstSignIn(uid, "pw2");
-            Assert.Contains("href=\"/Login/Edit/" + id + "\"", admin.Get("/Login/User_List"));
+            string list = Regex.Match(admin.Get("/Admin/Index"), "href=\"([^\"]*/User_List)\"").Groups[1].Value;
+            Assert.Contains("href=\"/Login/Edit/" + id + "\"", admin.Get(list));
             Assert.Contains("value=\"r" + uid + "\"", admin.Get("/Login/Edit/" + id));
             admin.Post("/Login/Edit", "ID", id, "USERID", uid, "REGID", "r" + uid, "ACTIVESTATUS", "A");
             Assert.Equal("/Login/User_List", admin.Url);
@@ -106,13 +112,16 @@ namespace FreightApp.Tests
             var admin = Browser.Admin();
             string uid = CreateUser(admin);
             admin.Post("/Admin/createApp", "__RequestVerificationToken", Browser.Token(admin.Get("/Admin/appIndex")), "APPNAME", "Freight");
-            Assert.Contains(",Freight", admin.Get("/Admin/addAppUser?a=" + uid));
+            string Lacks() => admin.Submit(admin.Get("/Admin/mapUser"), "addAppUser", "a", uid);
+            Assert.Contains(",Freight", Lacks());
             string row = "<td>Freight</td><td>" + uid + "</td><td><a href=\"/Admin/mapUser_Delete/(\\d+)\"";
             Assert.Contains("name=\"APPNAME\"", admin.Get("/Admin/mapUser_Create"));
             admin.Post("/Admin/mapUser_Create", "USERID", uid, "APPNAME", "Freight");
             Assert.Equal("/Admin/mapUser", admin.Url);
             Assert.Matches(row, admin.Get("/Admin/mapUser"));
-            Assert.Equal("Success", admin.Get("/Admin/delAppUser?appname=Freight&username=" + uid));
+            // Holding all the admin's apps (Freight alone here), the user lacks none.
+            Assert.Equal("", Lacks());
+            Assert.Equal("Success", admin.Submit(admin.Get("/Admin/mapUser"), "delAppUser", "appname", "Freight", "username", uid));
             Assert.DoesNotMatch(row, admin.Get("/Admin/mapUser"));
 
             admin.Post("/Admin/mapUser_save", "app", "Freight", "usr", uid);

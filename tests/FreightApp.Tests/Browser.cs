@@ -21,6 +21,9 @@ namespace FreightApp.Tests
         /// <summary>The address the last answer came from, after redirects.</summary>
         public string Url { get; private set; }
 
+        /// <summary>The status of the last answer.</summary>
+        public HttpStatusCode Status { get; private set; }
+
         public Browser()
         {
             http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Root) };
@@ -49,7 +52,27 @@ namespace FreightApp.Tests
         {
             var response = http.SendAsync(request).Result;
             Url = response.RequestMessage.RequestUri.AbsolutePath;
+            Status = response.StatusCode;
             return WebUtility.HtmlDecode(response.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// Submits, by its method, the form of page that goes to action (its action, or a button's
+        /// formaction), as a user fills it in: each field must be one of the form's.
+        /// </summary>
+        public string Submit(string page, string action, params string[] fields)
+        {
+            var form = Regex.Matches(page, "<form([^>]*)>(.*?)</form>", RegexOptions.Singleline).Cast<Match>()
+                .FirstOrDefault(f => Regex.IsMatch(f.Value, "action=\"[^\"]*/" + action + "\""));
+            if (form == null) throw new InvalidOperationException("No form of the page goes to " + action);
+            for (int i = 0; i < fields.Length; i += 2)
+                if (!form.Groups[2].Value.Contains("name=\"" + fields[i] + "\"")) throw new InvalidOperationException("The form has no field " + fields[i]);
+            string url = Regex.Match(form.Value, "action=\"([^\"]*/" + action + ")\"").Groups[1].Value;
+            if (form.Groups[1].Value.Contains("method=\"post\"")) return Post(url, fields);
+            var query = new List<string>();
+            for (int i = 0; i < fields.Length; i += 2)
+                query.Add(fields[i] + "=" + Uri.EscapeDataString(fields[i + 1]));
+            return Get(url + "?" + string.Join("&", query));
         }
 
         /// <summary>The antiforgery token of the form in a page.</summary>

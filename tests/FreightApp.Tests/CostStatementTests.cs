@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -11,14 +10,8 @@ namespace FreightApp.Tests
     {
         static readonly Random Rnd = new Random();
 
-        /// <summary>An LR of two items (30 and 60 boxes, contract 9000) billed on an October day of 2040-2089, which no other test uses.</summary>
-        static Uploads.Shipment Sale(Browser b, out DateTime day)
-        {
-            day = new DateTime(2040 + Rnd.Next(50), 10, 1 + Rnd.Next(31));
-            var lr = Uploads.Sale(b, Uploads.SetUp(b, 9000, billDate: day.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)), 30, 60);
-            Assert.Contains("All records uploaded Successfully", lr.Feedback);
-            return lr;
-        }
+        /// <summary>An October day of 2040-2089, which no other test bills on.</summary>
+        static DateTime October() => new DateTime(2040 + Rnd.Next(50), 10, 1 + Rnd.Next(31));
 
         static string Save(Browser b, string lrNo, string validd, string val) => b.Post("/Freight2/savevals", "idd", lrNo, "validd", validd, "val", val);
 
@@ -26,7 +19,8 @@ namespace FreightApp.Tests
         public void CostStatementListsTheLrAndItsEditsRespreadTheFreightUntilBilled()
         {
             var b = new Browser();
-            var lr = Sale(b, out var day);
+            var day = October();
+            var lr = Uploads.Sale(b, day, 30, 60);
             string trans = Regex.Match(b.Get("/Freight2/CostStatement"), "<option value=\"(\\d+)\">Transporter " + lr.Vendor + "</option>").Groups[1].Value;
             string d = day.ToString("yyyy-MM-dd"), invs = b.Post("/Freight2/get_invs", "stdt", d, "endt", d, "trans", trans);
             Assert.Equal(new[] { lr.BillDate, lr.Ref, lr.LrNo, "Transporter " + lr.Vendor, "Ship " + lr.ShipTo, "Cost statement" }, Uploads.Row(invs, lr.LrNo));
@@ -50,13 +44,17 @@ namespace FreightApp.Tests
             page = b.Get(link);
             Assert.Equal(new[] { "Total Freight", "9750", "Status", "K" }, Uploads.Row(page, "Total Freight"));
             Assert.Equal(new[] { "3000", "3250", "K" }, Uploads.Row(page, lr.Mats[0]).Skip(7));
+            // Trans_rep counts the billed LR as billed, not as unbilled.
+            var trans_rep = b.Post("/Freight2/Trans_rep", "stdt", d, "endt", d);
+            Assert.Equal(new[] { "9750", "0" }, Uploads.Row(trans_rep, lr.Vendor).Skip(4).Take(2));
+            Assert.Contains("Billed: 9750.", trans_rep);
         }
 
         [Fact]
         public void SavelrnoMovesAnLrToANewNumberOnce()
         {
             var b = new Browser();
-            var lr = Sale(b, out _);
+            var lr = Uploads.Sale(b, October(), 30, 60);
             Assert.Contains(lr.Mats[1], b.Post("/Freight2/ChangeRegister", "lr", lr.LrNo));
             string newLr = lr.LrNo + "N";
             Assert.Equal("Success", b.Post("/Freight2/savelrno", "oldlrno", lr.LrNo, "newlrno", newLr));

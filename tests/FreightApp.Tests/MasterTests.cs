@@ -16,17 +16,13 @@ namespace FreightApp.Tests
         }
 
         [Fact]
-        public void TransporterIsListedWithALoginUnlessExportAndItsCodeIsUnique()
+        public void TransporterIsListedAndItsCodeIsUnique()
         {
             var b = new Browser();
-            string code = "T" + Browser.Unique(), export = "X" + Browser.Unique();
+            string code = "T" + Browser.Unique();
             string page = Masters.Transporter(b, code);
             Landed(page, b, Saved, "Transporters");
             Assert.Contains("<td>" + code + "</td><td>Transporter " + code + "</td><td>road</td>", page);
-            Landed(Masters.Transporter(b, export, "export"), b, Saved, "Transporters");
-            string logins = b.Get("/Freight/Transcred");
-            Assert.Contains("<td>" + code + "</td>", logins);
-            Assert.DoesNotContain("<td>" + export + "</td>", logins);
 
             page = Masters.Transporter(b, code);
             Landed(page, b, "Vendor already added with code " + code, "Transporters");

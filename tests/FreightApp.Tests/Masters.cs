@@ -14,9 +14,9 @@ namespace FreightApp.Tests
             b.Post("/Freight/trans_Create_save", "VEN_CODE", venCode, "VEN_NAME", "Transporter " + venCode, "VEN_TYPE", venType,
                 "VEN_ADDR", "Addr " + venCode, "CONTACT_PER", "Contact " + venCode, "CONTACT", "9999999999", "EMAIL", venCode + "@example.com");
 
-        public static string Customer(Browser b, string custCode, string destination, string state = "STATE") =>
+        public static string Customer(Browser b, string custCode, string destination) =>
             b.Post("/Freight/cust_Create_save", "CUST_CODE", custCode, "CUST_NAME", "Customer " + custCode, "CUST_ADDR", "Addr " + custCode,
-                "DESTINATION", destination, "STATE", state, "CITY", destination);
+                "DESTINATION", destination, "STATE", "STATE", "CITY", destination);
 
         public static string Vehicle(Browser b, string vehName, int loadability = 100, string average = "5") =>
             b.Post("/Freight/vehi_Create_save", "VEH_NAME", vehName, "VEH_CODE", vehName, "VEH_AVG", average, "LOADABILITY", loadability.ToString());

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -25,8 +24,7 @@ namespace FreightApp.Tests
             var d = new DateTime(2040 + Rnd.Next(50), 5, 2 + Rnd.Next(26));
             string y = d.Year.ToString();
             day = d.ToString("yyyy-MM-dd");
-            var lr = Uploads.Sale(b, Uploads.SetUp(b, 9000, billDate: d.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)), 30, 60);
-            Assert.Contains("All records uploaded Successfully", lr.Feedback);
+            var lr = Uploads.Sale(b, d, 30, 60);
             b.Post("/Freight2/savevals", "idd", lr.LrNo, "validd", "dtn", "val", "500");
             b.Post("/Freight2/savevals", "idd", lr.LrNo, "validd", "dnote", "val", "No space");
             b.Post("/Freight/datepick_Create_save", "MONTYRDD", "01/05/" + y, "PRICE_D", "80", "DT", y + "-05-01");
@@ -37,13 +35,14 @@ namespace FreightApp.Tests
             return lr;
         });
 
-        static string Report(string action, string stdt, string endt) => new Browser().Post("/Freight2/" + action, "stdt", stdt, "endt", endt);
+        static string Report(Browser b, string action, string stdt, string endt) => b.Post("/Freight2/" + action, "stdt", stdt, "endt", endt);
 
         [Fact]
         public void EachReportAnswersTheUploadedLrsFiguresAndNoRowsOnAnEmptyRange()
         {
             var lr = Lr.Value;
-            string[] Row(string action, string key) => Uploads.Row(Report(action, day, day), key);
+            var b = new Browser();
+            string[] Row(string action, string key) => Uploads.Row(Report(b, action, day, day), key);
 
             Assert.Equal(new[] { lr.Vendor, lr.ShipTo, "Ship " + lr.ShipTo, lr.Destination, "BD" + lr.Lr, "", lr.BillDate, lr.Ref, lr.LrNo, "KA01" + lr.Lr,
                 "9000", "500", "0", "0", "9500", "9500", "30", "0" }, Row("Cost_rep", lr.LrNo));
@@ -61,8 +60,16 @@ namespace FreightApp.Tests
             Assert.Equal(new[] { "3167", lr.LrNo, "3000" }, Row("Scfrt_rep", lr.Mats[0]).Skip(8));
             Assert.Equal(new[] { "6333", lr.LrNo, "6000" }, Row("Scfrt_rep", lr.Mats[1]).Skip(8));
 
+            // An empty range: no rows, and the totals row of nothing.
             foreach (var a in new[] { "Cost_rep", "Det_rep", "Trans_rep", "Cus_rep", "Vutil_rep", "Dieco_rep", "DiecoFrt_rep", "Bua_rep", "Cosac_rep", "Scfrt_rep" })
-                Assert.DoesNotContain("<td>", Report(a, "1990-01-01", "1990-01-02"));
+            {
+                string page = Report(b, a, "1990-01-01", "1990-01-02");
+                Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
+                Assert.DoesNotContain("<td>", page);
+                var total = Uploads.Row(page, "colspan");
+                Assert.Equal("Total", total[0]);
+                Assert.All(total.Skip(1), c => Assert.Contains(c, new[] { "0", "", "NaN" }));
+            }
         }
 
         [Fact]
@@ -73,8 +80,9 @@ namespace FreightApp.Tests
             string trans = Regex.Match(b.Get("/Freight2/Reports"), "<option value=\"([^\"]*)\">Transporter " + lr.Vendor + "</option>").Groups[1].Value;
             string Csv(string rep) => File.ReadAllText(b.Post("/Freight2/dwnrep", "stdt", day, "endt", day, "rep", rep, "trans", trans));
 
-            foreach (var rep in new[] { "costrep", "detrep", "vutilrep", "dierep", "dierepfrt", "corerep", "transviewrep" })
+            foreach (var rep in new[] { "costrep", "detrep", "vutilrep", "dierep", "dierepfrt", "corerep" })
                 Assert.Contains("\"" + lr.LrNo + "\"", Csv(rep));
+            Assert.Matches("\"" + lr.Vendor + "\",\"Transporter " + lr.Vendor + "\",.*\"" + lr.LrNo + "\"", Csv("transviewrep"));
             Assert.Contains("\"9500\",\"9500\",\"100\"", Csv("transrep"));
             Assert.Contains("\"" + lr.ShipTo + "\",\"Ship " + lr.ShipTo + "\",\"1\",\"0\",\"0\",\"1\",\"100\"", Csv("cusrep"));
             Assert.Contains("\"" + lr.Hier + "\"", Csv("buacrep"));

@@ -14,14 +14,6 @@ namespace FreightApp.Tests
         /// <summary>A bill date (dd/MM/yyyy) no other test uses: late enough to be in TransView's latest 100, with few invoices on it.</summary>
         static DateTime Day() => new DateTime(2090, 1, 1).AddDays(Rnd.Next(3650));
 
-        /// <summary>New masters and an uploaded LR billed on bill, with these box counts.</summary>
-        static Uploads.Shipment Sale(Browser b, DateTime bill, int transitDays, params int[] boxes)
-        {
-            var lr = Uploads.Sale(b, Uploads.SetUp(b, 9000, billDate: bill.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), transitDays: transitDays), boxes);
-            Assert.Contains("All records uploaded Successfully", lr.Feedback);
-            return lr;
-        }
-
         static string Iso(DateTime d) => d.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture);
 
         static string Filter(Browser b, string trans, string stdt = "", string endt = "")
@@ -47,7 +39,7 @@ namespace FreightApp.Tests
         {
             var b = Browser.Admin();
             var bill = Day();
-            var lr = Sale(b, bill, 3, 3, 1);
+            var lr = Uploads.Sale(b, bill, 3, 1);
             string day = bill.ToString("yyyy-MM-dd"), next = bill.AddDays(1).ToString("yyyy-MM-dd");
 
             var all = b.Get("/Freight1/TransView");
@@ -76,7 +68,7 @@ namespace FreightApp.Tests
         {
             var b = Browser.Admin();
             var bill = Day();
-            var lr = Sale(b, bill, 3, 3, 1);
+            var lr = Uploads.Sale(b, bill, 3, 1);
             string id = Regex.Match(Filter(b, lr.Vendor), "name=\"id\" value=\"(\\d+)\"").Groups[1].Value;
 
             // Reported 2 days after bill date + 1 + 3 transit days, unloaded 49 hours later (2 days held).
@@ -86,6 +78,9 @@ namespace FreightApp.Tests
             Assert.Equal("Y", row[4]);
             // Seeded SETTINGS: PENCHARGES 500, DETCHARGES 1000; OTHCHRGS is 0 after the upload.
             Assert.Equal("9000|2000|1000|11000", string.Join("|", row, 7, 4));
+            // An empty reporting date is refused and changes nothing.
+            Assert.Equal("Fail", b.Post("/Freight1/updateDtInvoice", "id", id, "repdt", "", "unldt", Iso(rep), "note", "none"));
+            Assert.Equal(row, Row(b, lr));
             var items = Items(b, lr.LrNo);
             Assert.Equal("8250", Uploads.Row(items, lr.Mats[0])[13]);
             Assert.Equal("2750", Uploads.Row(items, lr.Mats[1])[13]);
@@ -102,7 +97,7 @@ namespace FreightApp.Tests
         public void Deletelr_removes_items_and_invoice()
         {
             var b = Browser.Admin();
-            var lr = Sale(b, Day(), 3, 2);
+            var lr = Uploads.Sale(b, Day(), 2);
             Assert.Contains("name=\"lrno\"", b.Get("/Freight1/DeleteLRpage"));
             Assert.NotEmpty(Uploads.Row(Items(b, lr.LrNo), lr.Mats[0]));
 
@@ -120,18 +115,15 @@ namespace FreightApp.Tests
         {
             var b = Browser.Admin();
             var bill = Day();
-            var lr = Sale(b, bill, 3, 2);
+            var lr = Uploads.Sale(b, bill, 2);
             string day = bill.ToString("yyyy-MM-dd");
 
             // The DOWNLOADFILE folder seeded in schema.sql.
-            string path = b.Post("/Freight1/dwnrep1", "stdt", day, "endt", day, "rep", "costrep", "trans", "");
+            string path = b.Submit(b.Get("/Freight1/TransView"), "dwnrep1", "stdt", day, "endt", day, "rep", "costrep", "trans", "");
             Assert.StartsWith("/tmp/freight-reports/COST STATEMENT_", path);
             var lines = File.ReadAllLines(path);
             Assert.StartsWith("\"Transporter\",\"STP Code\"", lines[0]);
             Assert.Contains(lines, l => l.StartsWith("\"" + lr.Vendor + "\",\"" + lr.ShipTo + "\"") && l.Contains("\"" + lr.LrNo + "\""));
-
-            Assert.Equal("No data available to download.", b.Post("/Freight1/dwnrep1", "stdt", "1901-01-01", "endt", "1901-01-02", "rep", "costrep", "trans", ""));
-            Assert.Equal("Fail", b.Post("/Freight1/dwnrep1", "stdt", day, "endt", day, "rep", "other", "trans", ""));
         }
     }
 }

@@ -129,35 +129,37 @@ namespace FreightApp.Tests
             var b = Browser.Admin();
             var lr = Uploads.Sale(b, Uploads.SetUp(b, amount: 10000, loadability: 100), 1, 2);
             Assert.Equal("3333", Item(b, lr.Mats[0])[7]);
+            string OnLr(string action) => b.Submit(b.Get("/Freight/Sales_reg"), action, "lr", lr.LrNo);
 
             // frt_sales spreads the invoice freight over the boxes, to two decimals.
-            Assert.Equal("Success", b.Get("/Freight/frt_sales?lr=" + lr.LrNo));
+            Assert.Equal("Success", OnLr("frt_sales"));
             Assert.Equal("3333.33", Item(b, lr.Mats[0])[7]);
             Assert.Equal("6666.67", Item(b, lr.Mats[1])[8]);
 
             // knkmodal writes the other charges and the notes on the invoice.
-            Assert.Equal("", b.Get("/Freight/knkmodal?lrno=" + lr.LrNo + "&otherc=250&frt=1&dnote=No+space&pnote=Late+delivery&pnlty=0"));
+            Assert.Equal("", b.Submit(b.Get("/Freight/cost_statement"), "knkmodal",
+                "lrno", lr.LrNo, "otherc", "250", "frt", "1", "dnote", "No space", "pnote", "Late delivery", "pnlty", "0"));
             string cost = b.Get("/Freight2/get_coststate?lrno=" + lr.LrNo);
             Assert.Equal("250", Uploads.Row(cost, "Other charges")[3]);
             Assert.Equal(new[] { "Detention note", "No space", "Penalty note", "Late delivery" }, Uploads.Row(cost, "Detention note"));
 
             // create_trans adds a billed invoice with the contract and the empty-load loss 10000 - 10000 / 100 x 3;
             // with two invoices frt_sales zeroes the items.
-            Assert.Equal("Success", b.Get("/Freight/create_trans?lr=" + lr.LrNo));
+            Assert.Equal("Success", OnLr("create_trans"));
             Assert.Contains("9700", Invoice(b, lr, "K"));
-            Assert.Equal("Success", b.Get("/Freight/frt_sales?lr=" + lr.LrNo));
+            Assert.Equal("Success", OnLr("frt_sales"));
             Assert.Equal("0", Item(b, lr.Mats[1])[7]);
 
             // correction_Frt puts the contract back on the first invoice and on the items.
             Assert.Equal("Success", b.Get("/Freight/savevals?idd=" + lr.LrNo + "&validd=frt2&val=5000"));
             Assert.Contains("5000", Invoice(b, lr, "N"));
-            Assert.Equal("", b.Get("/Freight/correction_Frt?lr=" + lr.LrNo));
+            Assert.Equal("", OnLr("correction_Frt"));
             Assert.Contains("10000", Invoice(b, lr, "N"));
             Assert.Equal("6666.67", Item(b, lr.Mats[1])[7]);
 
             // knkstatus marks the items billed.
             string ids = string.Join(",", lr.Mats.Select(m => Item(b, m)[0]));
-            Assert.Equal("", b.Get("/Freight/knkstatus?sts=K&ids=" + ids));
+            Assert.Equal("", b.Submit(b.Get("/Freight/cost_statement"), "knkstatus", "sts", "K", "ids", ids));
             Assert.Equal("K", Item(b, lr.Mats[0])[9]);
             Assert.Equal("K", Item(b, lr.Mats[1])[9]);
         }

@@ -15,8 +15,7 @@ namespace FreightApp.Tests
         public class Shipment
         {
             public string Vendor, Vehicle, State, Destination, BillDate, Montyr, Lr, Ref, ShipTo, SoldTo, Hier, Incoterm = "FOB", Country = "IN";
-            public double Amount;
-            public int Loadability, Km, TransitDays, QtyPerBox = 10;
+            public int QtyPerBox = 10;
             public string[] Mats;
             public int[] Boxes;
             /// <summary>The LR number as stored: the bill date's year + Lr.</summary>
@@ -30,7 +29,7 @@ namespace FreightApp.Tests
         /// amount for the destination, vehicle and the April-to-March year of billDate (dd/MM/yyyy),
         /// updated on 1 April of that year. Nothing is uploaded yet.
         /// </summary>
-        public static Shipment SetUp(Browser b, double amount = 9000, int loadability = 100, string billDate = "15/06/2024", int km = 500, int transitDays = 3)
+        public static Shipment SetUp(Browser b, double amount = 9000, int loadability = 100, string billDate = "15/06/2024")
         {
             string u = Browser.Unique();
             var bill = DateTime.ParseExact(billDate, "dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -38,18 +37,23 @@ namespace FreightApp.Tests
             var lr = new Shipment
             {
                 Vendor = "T" + u, Vehicle = "V" + u, State = "S" + u, Destination = "D" + u, BillDate = billDate, Montyr = "Apr-" + (fy % 100),
-                Lr = u, Ref = "INV" + u, ShipTo = "C" + u, SoldTo = "C" + u, Hier = "H" + u, Amount = amount, Loadability = loadability, Km = km, TransitDays = transitDays
+                Lr = u, Ref = "INV" + u, ShipTo = "C" + u, SoldTo = "C" + u, Hier = "H" + u
             };
             Masters.Transporter(b, lr.Vendor);
             Masters.Vehicle(b, lr.Vehicle, loadability);
             Masters.Zone(b, lr.State, "Z" + u);
-            Masters.Distance(b, lr.State, lr.Destination, km, transitDays);
+            Masters.Distance(b, lr.State, lr.Destination);
             Masters.Contract(b, lr.Vehicle, lr.Destination, lr.Montyr, amount, new DateTime(fy, 4, 1));
             return lr;
         }
 
-        /// <summary>Sets up new masters and uploads one LR whose items have these box counts.</summary>
-        public static Shipment Sale(Browser b, params int[] boxes) => Sale(b, SetUp(b), boxes);
+        /// <summary>Sets up new masters (contract 9000) and uploads one LR billed on bill whose items have these box counts.</summary>
+        public static Shipment Sale(Browser b, DateTime bill, params int[] boxes)
+        {
+            var lr = Sale(b, SetUp(b, 9000, billDate: bill.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)), boxes);
+            Xunit.Assert.Contains("All records uploaded Successfully", lr.Feedback);
+            return lr;
+        }
 
         /// <summary>Uploads one LR of lr's masters whose items have these box counts (materials Ref-1, Ref-2, ...).</summary>
         public static Shipment Sale(Browser b, Shipment lr, params int[] boxes)
