@@ -32,12 +32,16 @@ namespace FreightApp.Tests
         public string Get(string url) => Send(new HttpRequestMessage(HttpMethod.Get, url));
 
         /// <summary>Posts a form; fields are name, value pairs.</summary>
-        public string Post(string url, params string[] fields)
+        public string Post(string url, params string[] fields) =>
+            Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = Form(fields) });
+
+        /// <summary>Fields (name, value pairs) encoded as a form sends them.</summary>
+        static FormUrlEncodedContent Form(string[] fields)
         {
             var pairs = new List<KeyValuePair<string, string>>();
             for (int i = 0; i < fields.Length; i += 2)
                 pairs.Add(new KeyValuePair<string, string>(fields[i], fields[i + 1]));
-            return Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pairs) });
+            return new FormUrlEncodedContent(pairs);
         }
 
         /// <summary>Posts a multipart form with one file, as an upload form does.</summary>
@@ -62,17 +66,14 @@ namespace FreightApp.Tests
         /// </summary>
         public string Submit(string page, string action, params string[] fields)
         {
+            string target = "action=\"([^\"]*/" + action + ")\"";
             var form = Regex.Matches(page, "<form([^>]*)>(.*?)</form>", RegexOptions.Singleline).Cast<Match>()
-                .FirstOrDefault(f => Regex.IsMatch(f.Value, "action=\"[^\"]*/" + action + "\""));
+                .FirstOrDefault(f => Regex.IsMatch(f.Value, target));
             if (form == null) throw new InvalidOperationException("No form of the page goes to " + action);
             for (int i = 0; i < fields.Length; i += 2)
                 if (!form.Groups[2].Value.Contains("name=\"" + fields[i] + "\"")) throw new InvalidOperationException("The form has no field " + fields[i]);
-            string url = Regex.Match(form.Value, "action=\"([^\"]*/" + action + ")\"").Groups[1].Value;
-            if (form.Groups[1].Value.Contains("method=\"post\"")) return Post(url, fields);
-            var query = new List<string>();
-            for (int i = 0; i < fields.Length; i += 2)
-                query.Add(fields[i] + "=" + Uri.EscapeDataString(fields[i + 1]));
-            return Get(url + "?" + string.Join("&", query));
+            string url = Regex.Match(form.Value, target).Groups[1].Value;
+            return form.Groups[1].Value.Contains("method=\"post\"") ? Post(url, fields) : Get(url + "?" + Form(fields).ReadAsStringAsync().Result);
         }
 
         /// <summary>The antiforgery token of the form in a page.</summary>

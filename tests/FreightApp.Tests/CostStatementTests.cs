@@ -45,9 +45,9 @@ namespace FreightApp.Tests
             Assert.Equal(new[] { "Total Freight", "9750", "Status", "K" }, Uploads.Row(page, "Total Freight"));
             Assert.Equal(new[] { "3000", "3250", "K" }, Uploads.Row(page, lr.Mats[0]).Skip(7));
             // Trans_rep counts the billed LR as billed, not as unbilled.
-            var trans_rep = b.Post("/Freight2/Trans_rep", "stdt", d, "endt", d);
-            Assert.Equal(new[] { "9750", "0" }, Uploads.Row(trans_rep, lr.Vendor).Skip(4).Take(2));
-            Assert.Contains("Billed: 9750.", trans_rep);
+            var transRep = b.Post("/Freight2/Trans_rep", "stdt", d, "endt", d);
+            Assert.Equal(new[] { "9750", "0" }, Uploads.Row(transRep, lr.Vendor).Skip(4).Take(2));
+            Assert.Contains("Billed: 9750.", transRep);
         }
 
         [Fact]
