@@ -296,8 +296,9 @@ CREATE TABLE `LOGIN` (
   PRIMARY KEY (`ID`)
 );
 
--- First sign-in as admin / PASSWORD asks for a new password (PASSWORD = FIRSTPASSWORD).
-INSERT INTO `LOGIN` (`USERID`, `PASSWORD`, `FIRSTPASSWORD`, `ACTIVESTATUS`) VALUES ('admin', 'PASSWORD', 'PASSWORD', 'A');
+-- First sign-in as admin / PASSWORD asks for a new password (PASSWORD = FIRSTPASSWORD). Passwords are
+-- kept hashed (salt:hash, PBKDF2 with SHA-256, Base64), as FreightApp.Passwords makes them.
+INSERT INTO `LOGIN` (`USERID`, `PASSWORD`, `FIRSTPASSWORD`, `ACTIVESTATUS`) VALUES ('admin', 'hoBMYuGLS66gg+GM89EzxA==:G/YH6Ss2ni54t8eewndF6wAMsByFeE5X9jwbWkpoLxs=', 'hoBMYuGLS66gg+GM89EzxA==:G/YH6Ss2ni54t8eewndF6wAMsByFeE5X9jwbWkpoLxs=', 'A');
 
 -- PENCHARGES, DETCHARGES: penalty and detention rates per day (whole numbers);
 -- DOWNLOADFILE: folder, ending in '/', where report CSVs are written.

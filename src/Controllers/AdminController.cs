@@ -16,11 +16,13 @@ namespace FreightApp.Controllers
         //
         // GET: /Admin/
 
+        [AdminOnly]
         public ActionResult Index()
         {
             return View(db.LOGIN.ToList());
         }
 
+        [AdminOnly]
         public ActionResult Create()
         {
             return View();
@@ -30,12 +32,13 @@ namespace FreightApp.Controllers
         // POST: /Admin/Create
        [HttpPost]
         [ValidateAntiForgeryToken]
+        [AdminOnly]
         public ActionResult Create(LOGIN login)
         {
             if (ModelState.IsValid)
             {
-                login.PASSWORD = "PASSWORD"; 
-                login.FIRSTPASSWORD = "PASSWORD";
+                login.PASSWORD = Passwords.Hash(Passwords.First);
+                login.FIRSTPASSWORD = login.PASSWORD;
                 login.ACTIVESTATUS = "A";
                 db.LOGIN.Add(login);
                 db.SaveChanges();
@@ -113,6 +116,7 @@ namespace FreightApp.Controllers
             return s;
         }
 
+        [AdminOnly]
         public ActionResult Edit(long id = 0)
         {
             LOGIN login = db.LOGIN.Find(id);
@@ -128,6 +132,7 @@ namespace FreightApp.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
+        [AdminOnly]
         public ActionResult Edit(LOGIN login)
         {
             if (ModelState.IsValid)
@@ -142,6 +147,7 @@ namespace FreightApp.Controllers
         //
         // GET: /Admin/Delete/5
 
+        [AdminOnly]
         public ActionResult Delete(long id = 0)
         {
             LOGIN login = db.LOGIN.Find(id);
@@ -157,20 +163,31 @@ namespace FreightApp.Controllers
 
         [HttpPost, ActionName("Delete")]
         [ValidateAntiForgeryToken]
+        [AdminOnly]
         public ActionResult DeleteConfirmed(long id)
         {
             LOGIN login = db.LOGIN.Find(id);
+            if (login == null)
+            {
+                return HttpNotFound();
+            }
             db.LOGIN.Remove(login);
             db.SaveChanges();
             return RedirectToAction("Index");
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        [AdminOnly]
         public ActionResult ResetPass(string id = null)
         {
            
             LOGIN login = db.LOGIN.SingleOrDefault(c => c.USERID == id);
-            
-            login.PASSWORD = "PASSWORD";
-            login.FIRSTPASSWORD = "PASSWORD";
+            if (login == null)
+            {
+                return HttpNotFound();
+            }
+            login.PASSWORD = Passwords.Hash(Passwords.First);
+            login.FIRSTPASSWORD = login.PASSWORD;
             db.Entry(login).State = EntityState.Modified;
             db.SaveChanges();
             return RedirectToAction("Index");
@@ -211,11 +228,15 @@ namespace FreightApp.Controllers
                 return RedirectToAction("appIndex");
             }
 
-        public PartialViewResult createAppV(string idd)
+        public ActionResult createAppV(string idd)
         {
             
-            int id = Convert.ToInt32(idd);
+            long id = Convert.ToInt64(idd);
             APPMATRIX appnm = db.APPMATRIX.Find(id);
+            if (appnm == null)
+            {
+                return HttpNotFound();
+            }
             List<APPLICATION> LAPP = db.APPLICATION.Where(c => c.APP == appnm.APPNAME).ToList();
             if (LAPP.Count <= 0)
             {
@@ -297,7 +318,7 @@ namespace FreightApp.Controllers
        [HttpGet]
         public ActionResult mapUser_Create(string app = null)
         {
-            List<string> applist = db.APPMATRIX.Where(c => c.APPNAME == app).Select(c => c.APPNAME).ToList();
+            List<APPMATRIX> applist = db.APPMATRIX.Where(c => c.APPNAME == app).ToList();
             
             ViewBag.Userlist = new SelectList(applist, "USERID", "USERID");
             ViewBag.Applist = new SelectList(applist, "APPNAME", "APPNAME");
@@ -339,6 +360,10 @@ namespace FreightApp.Controllers
         public ActionResult mapUser_DeleteConfirmed(long id)
         {
             APPMATRIX appmax = db.APPMATRIX.Find(id);
+            if (appmax == null)
+            {
+                return HttpNotFound();
+            }
             db.APPMATRIX.Remove(appmax);
             db.SaveChanges();
             return RedirectToAction("mapUser");
@@ -351,13 +376,13 @@ namespace FreightApp.Controllers
             var tb_a = db.APPMATRIX.OrderBy(ac => ac.APPNAME).ToList();
             if (uid != null)
             {
-                var tb_B = tb_a.Where(c => c.USERID == uid).OrderBy(ac => ac.APPNAME).ToList();
+                tb_appmatrix = tb_a.Where(c => c.USERID == uid).OrderBy(ac => ac.APPNAME).ToList();
             }
             var applist = tb_a.Where(c => c.APPNAME  != "Admin").Select(c => c.APPNAME).Distinct().ToList();
             var usrlist = db.LOGIN.Where(c => c.USERID != "admin").Select(c => c.USERID).Distinct().ToList();
             ViewBag.applist = applist;
             ViewBag.usrlist = usrlist;
-            return View(tb_a);
+            return View(uid != null ? tb_appmatrix : tb_a);
         }
 
         public string mapUser_save(string usr, string app = null)

@@ -58,7 +58,7 @@ namespace FreightApp.Controllers
                 Session["userid"] = user.USERID;
                 if (user.ACTIVESTATUS == "A")
                 {
-                    if (pass == user.PASSWORD)
+                    if (Passwords.Verify(pass, user.PASSWORD))
                     {
                         if (user.PASSWORD == user.FIRSTPASSWORD)
                         {
@@ -71,12 +71,14 @@ namespace FreightApp.Controllers
                     }
                     else
                     {
+                        Session["userid"] = null;
                         ViewBag.msg = "Incorrect UserID or Password , Please Re-enter!";
                         return View("Login");
                     }
                 }
                 else
                 {
+                    Session["userid"] = null;
                     ViewBag.msg = "User is not Active.Please Check with your Administrator..!";
                     return View("Login");
                 }
@@ -103,14 +105,14 @@ namespace FreightApp.Controllers
             LOGIN temp;
             temp = db.LOGIN.Find(idd);
 
-            if (temp == null || op == null || op != temp.PASSWORD)
+            if (temp == null || op == null || !Passwords.Verify(op, temp.PASSWORD))
             {
                 ViewBag.id = idd;
                 ViewBag.msg = "Incorrect Old Password , Please Re-enter!";
                 return View();
             }
 
-            temp.PASSWORD = np;
+            temp.PASSWORD = Passwords.Hash(np);
             temp.FIRSTPASSWORD = "";
             db.Entry(temp).State = System.Data.Entity.EntityState.Modified;
             db.SaveChanges();
@@ -119,12 +121,14 @@ namespace FreightApp.Controllers
             return RedirectToAction("Login", new { msg = msg });
         }
 
+        [AdminOnly]
         public ActionResult User_List()
         {
 
             return View(db.LOGIN.ToList());
         }
 
+        [AdminOnly]
         public ActionResult Edit(long id = 0)
         {
             LOGIN login = db.LOGIN.Find(id);
@@ -136,6 +140,8 @@ namespace FreightApp.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
+        [AdminOnly]
         public ActionResult Edit(LOGIN login)
         {
             if (ModelState.IsValid)
@@ -143,7 +149,7 @@ namespace FreightApp.Controllers
                 LOGIN temp = new LOGIN();
                 temp = login;
                 
-                temp.PASSWORD = "PASSWORD";
+                temp.PASSWORD = Passwords.Hash(Passwords.First);
                 temp.FIRSTPASSWORD = temp.PASSWORD;
                 db.Entry(temp).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();

@@ -25,6 +25,13 @@ namespace FreightApp.Tests
             return b;
         }
 
+        /// <summary>The admin resets a user's password with the Reset password form of the users page.</summary>
+        internal static void ResetPass(Browser admin, string uid)
+        {
+            string page = admin.Get("/Admin/Index");
+            admin.Submit(page, "ResetPass/" + uid, "__RequestVerificationToken", Browser.Token(page));
+        }
+
         [Fact]
         public void GrantedViewIsLinkedOnWelcomeUntilRevoked()
         {
@@ -34,6 +41,8 @@ namespace FreightApp.Tests
             Assert.Equal("Y", admin.Submit(admin.Get("/Admin/appIndex"), "chkUniqueApp", "app", "Freight"));
             string appId = Regex.Match(admin.Get("/Admin/appIndex"), "Freight</td><td><a href=\"/Admin/createAppV\\?idd=(\\d+)").Groups[1].Value;
             Assert.Contains("name=\"app_n\" value=\"Freight\"", admin.Get("/Admin/createAppV?idd=" + appId));
+            admin.Get("/Admin/createAppV?idd=0");
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, admin.Status);
             admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "cust_index");
             // A view saved after an empty one takes the empty one's place, not the first view's.
             admin.Post("/Admin/createAppV_save", "app_n", "Freight", "app_v", "");
@@ -74,6 +83,8 @@ namespace FreightApp.Tests
             Assert.Equal("Y", Taken("regid", "r" + uid));
             string id = IdOf(admin, uid);
             string edit = admin.Get("/Admin/Edit/" + id);
+            // The first password is kept hashed, not as the text a user types.
+            Assert.DoesNotContain("value=\"PASSWORD\"", edit);
             admin.Post("/Admin/Edit/" + id, "__RequestVerificationToken", Browser.Token(edit), "ID", id, "USERID", uid,
                 "PASSWORD", "PASSWORD", "FIRSTPASSWORD", "PASSWORD", "REGID", "x" + uid, "ACTIVESTATUS", "A");
             Assert.Contains("<td>" + uid + "</td><td>x" + uid + "</td>", admin.Get("/Admin/Index"));
@@ -91,7 +102,11 @@ namespace FreightApp.Tests
             string uid = CreateUser(admin), id = IdOf(admin, uid);
             var b = new Browser();
             FirstSignIn(uid, "pw1");
+            // A plain GET, such as a link from another site, resets nothing.
             admin.Get("/Admin/ResetPass/" + uid);
+            b.SignIn(uid, "pw1");
+            Assert.Equal("/Login/Index/" + uid, b.Url);
+            ResetPass(admin, uid);
             Assert.Equal("/Admin/Index", admin.Url);
             b.SignIn(uid, "PASSWORD");
             Assert.Equal("/Login/Change_Pass/" + id, b.Url);
@@ -99,8 +114,15 @@ namespace FreightApp.Tests
             FirstSignIn(uid, "pw2");
             string list = Regex.Match(admin.Get("/Admin/Index"), "href=\"([^\"]*/User_List)\"").Groups[1].Value;
             Assert.Contains("href=\"/Login/Edit/" + id + "\"", admin.Get(list));
-            Assert.Contains("value=\"r" + uid + "\"", admin.Get("/Login/Edit/" + id));
-            admin.Post("/Login/Edit", "ID", id, "USERID", uid, "REGID", "r" + uid, "ACTIVESTATUS", "A");
+            // Nobody but the admin sees the user list or resets through it.
+            var visitor = new Browser();
+            Assert.DoesNotContain(uid, visitor.Get(list));
+            visitor.Post("/Login/Edit", "ID", id, "USERID", uid, "REGID", "r" + uid, "ACTIVESTATUS", "A");
+            b.SignIn(uid, "pw2");
+            Assert.Equal("/Login/Index/" + uid, b.Url);
+            string loginEdit = admin.Get("/Login/Edit/" + id);
+            Assert.Contains("value=\"r" + uid + "\"", loginEdit);
+            admin.Post("/Login/Edit", "__RequestVerificationToken", Browser.Token(loginEdit), "ID", id, "USERID", uid, "REGID", "r" + uid, "ACTIVESTATUS", "A");
             Assert.Equal("/Login/User_List", admin.Url);
             b.SignIn(uid, "PASSWORD");
             Assert.Equal("/Login/Change_Pass/" + id, b.Url);
@@ -119,6 +141,7 @@ namespace FreightApp.Tests
             admin.Post("/Admin/mapUser_Create", "USERID", uid, "APPNAME", "Freight");
             Assert.Equal("/Admin/mapUser", admin.Url);
             Assert.Matches(row, admin.Get("/Admin/mapUser"));
+            Assert.DoesNotContain("<td>admin</td>", admin.Submit(admin.Get("/Admin/mapUser"), "mapUser", "uid", uid));
             // Holding all the admin's apps (Freight alone here), the user lacks none.
             Assert.Equal("", Lacks());
             Assert.Equal("Success", admin.Submit(admin.Get("/Admin/mapUser"), "delAppUser", "appname", "Freight", "username", uid));

@@ -21,6 +21,7 @@ namespace FreightApp.Tests
             var b = new Browser();
             Assert.Contains("User does not exist. Please Check with your Administrator..!", b.SignIn("nobody" + Browser.Unique(), "x"));
             Assert.Contains("Incorrect UserID or Password , Please Re-enter!", b.SignIn("admin", "wrong"));
+            Assert.DoesNotContain("<h2>Users</h2>", b.Get("/Admin/Index"));
             b.SignIn("admin", "PASSWORD");
             Assert.StartsWith("/Login/Change_Pass/", b.Url);
 
@@ -59,7 +60,7 @@ namespace FreightApp.Tests
             }
             finally
             {
-                b.Get("/Admin/ResetPass/admin");
+                AdminTests.ResetPass(b, "admin");
             }
             Assert.Equal("/Admin/Index", landed);
         }
