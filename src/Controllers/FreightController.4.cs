@@ -188,10 +188,13 @@ namespace FreightApp.Controllers
                 db.Entry(S).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
-            TD.FREIGHT = Mny;
-            TD.FREIGHT_T = Mny;
-            db.Entry(TD).State = System.Data.Entity.EntityState.Modified;
-            db.SaveChanges();
+            if (TD != null)
+            {
+                TD.FREIGHT = Mny;
+                TD.FREIGHT_T = Mny;
+                db.Entry(TD).State = System.Data.Entity.EntityState.Modified;
+                db.SaveChanges();
+            }
         }
     }
 }

@@ -88,7 +88,7 @@ namespace FreightApp.Controllers
                             }
 
                             if (tot == 0)
-                            { sl.FREIGHT = 0; }
+                            { sl.FREIGHT = 0; sl.FREIGHT_T = 0; }
                             else
                             {
                                 sl.FREIGHT = Math.Round(Convert.ToDouble((sl.BOX_QTY * tin.FREIGHT) / tot), 0);
@@ -145,6 +145,9 @@ namespace FreightApp.Controllers
             TRANSINVOICE tin = db.TRANSINVOICE.Where(c => c.LR_NO == i).SingleOrDefault();
 
             tin.OTHCHRGS = Convert.ToDouble(otherc);
+            tin.FREIGHT = Convert.ToDouble(frt);
+            tin.PENALTY = Convert.ToDouble(pnlty);
+            tin.FREIGHT_T = tin.FREIGHT + tin.OTHCHRGS + tin.DETENTION;
             tin.DETN_NOTE = dnote;
             tin.PENALTY_NOTE = pnote;
             

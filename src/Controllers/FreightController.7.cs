@@ -15,6 +15,8 @@ namespace FreightApp.Controllers
         public string delsal(List<string> ii = null)
         {
             string status = "";
+            if (ii == null)
+                return status;
             List<TRANSINVOICE> bb = db.TRANSINVOICE.Where(c => ii.Contains(c.LR_NO)).ToList();
             List<SALES> sh = db.SALES.Where(c => ii.Contains(c.LR_NO)).ToList();
             db.SALES.RemoveRange(sh);

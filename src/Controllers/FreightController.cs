@@ -73,7 +73,7 @@ namespace FreightApp.Controllers
         }
         public PartialViewResult zone_index()
         {
-            var cl = db.ZONE_M.OrderBy(c => c.STATE).OrderBy(c => c.ZONE).ToList();
+            var cl = db.ZONE_M.OrderBy(c => c.ZONE).ThenBy(c => c.STATE).ToList();
             return PartialView("_zone_index", cl);
         }
         public PartialViewResult dsl_index()
@@ -177,7 +177,7 @@ namespace FreightApp.Controllers
             string msg = "";
             if (cus != null)
             {
-                cus.DESTINATION.Trim();
+                cus.DESTINATION = cus.DESTINATION?.Trim();
                 db.CUSTOMER_M.Add(cus);
                 int x = db.SaveChanges();
                 if (x == 0)
@@ -202,11 +202,11 @@ namespace FreightApp.Controllers
         public ActionResult trans_Create_save(TRANSPORTER_M cus)
         {
             string msg = "";
-            if (cus.VEN_CODE == "" || cus.VEN_NAME == "" || cus.CONTACT == "" || cus.VEN_ADDR == "")
+            if (cus != null && (string.IsNullOrEmpty(cus.VEN_CODE) || string.IsNullOrEmpty(cus.VEN_NAME) || string.IsNullOrEmpty(cus.CONTACT) || string.IsNullOrEmpty(cus.VEN_ADDR)))
             {
                 msg = "Incomplete Data..!!";
             }
-            if (cus != null)
+            else if (cus != null)
             {
                 var cual = db.TRANSPORTER_M.Where(c => c.VEN_CODE == cus.VEN_CODE).Count();
                 if (cual == 0)
@@ -218,8 +218,8 @@ namespace FreightApp.Controllers
                         // save username &  password
                         TRANSLOGIN tl = new TRANSLOGIN();
                         tl.USERID = cus.VEN_CODE;
-                        tl.PASSWORD = "PASSWORD";
-                        tl.FIRSTPASSWORD = "PASSWORD";
+                        tl.PASSWORD = Passwords.First;
+                        tl.FIRSTPASSWORD = Passwords.First;
                         tl.ACTIVESTATUS = "A";
                         db.TRANSLOGIN.Add(tl);
                         db.SaveChanges();
@@ -251,7 +251,7 @@ namespace FreightApp.Controllers
         public ActionResult vehi_Create_save(VEHICLE_M cus)
         {
             string msg = "";
-            if (cus.VEH_NAME == "" || cus.VEH_AVG == "")
+            if (string.IsNullOrEmpty(cus.VEH_NAME) || string.IsNullOrEmpty(cus.VEH_AVG))
             {
                 msg = "Incomplete Data..!!";
             }
@@ -259,7 +259,7 @@ namespace FreightApp.Controllers
             {
                 msg = "Incomplete Data..!!";
             }
-            if (cus != null)
+            else if (cus != null)
             {
                 db.VEHICLE_M.Add(cus);
                 int x = db.SaveChanges();
@@ -290,8 +290,7 @@ namespace FreightApp.Controllers
             {
                 msg = "Incomplete Data..!!";
             }
-            if (cus != null && veh != "" ||
-                (veh != null || destn != null))
+            if (cus != null && db.VEHICLE_M.Find(Convert.ToInt64(veh)) != null && db.KM_M.Find(Convert.ToInt64(destn)) != null)
             {
                 long veh1 = Convert.ToInt64(veh);
                 long destn1 = Convert.ToInt64(destn);

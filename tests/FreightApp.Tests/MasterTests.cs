@@ -27,6 +27,12 @@ namespace FreightApp.Tests
             page = Masters.Transporter(b, code);
             Landed(page, b, "Vendor already added with code " + code, "Transporters");
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, "<td>" + code + "</td>"));
+
+            // A blank required field is reported and nothing is saved.
+            string blank = "T" + Browser.Unique();
+            page = b.Post("/Freight/trans_Create_save", "VEN_CODE", blank, "VEN_NAME", "", "VEN_TYPE", "road", "VEN_ADDR", "Addr", "CONTACT", "99");
+            Landed(page, b, "Incomplete Data..!!", "Transporters");
+            Assert.DoesNotContain(blank, page);
         }
 
         [Fact]
@@ -34,12 +40,16 @@ namespace FreightApp.Tests
         {
             var b = new Browser();
             string code = "C" + Browser.Unique(), veh = "V" + Browser.Unique();
-            string page = Masters.Customer(b, code, "Dest " + code);
+            string page = Masters.Customer(b, code, " Dest " + code + " ");
             Landed(page, b, Saved, "Customers");
             Assert.Contains("<td>" + code + "</td><td>Customer " + code + "</td><td>Addr " + code + "</td><td>Dest " + code + "</td>", page);
             page = Masters.Vehicle(b, veh, 120, "6");
             Landed(page, b, Saved, "Vehicles");
             Assert.Contains("<td>" + veh + "</td><td>" + veh + "</td><td>6</td><td>120</td>", page);
+            string unnamed = "V" + Browser.Unique();
+            page = b.Post("/Freight/vehi_Create_save", "VEH_NAME", "", "VEH_CODE", unnamed, "VEH_AVG", "6", "LOADABILITY", "120");
+            Landed(page, b, "Incomplete Data..!!", "Vehicles");
+            Assert.DoesNotContain(unnamed, page);
         }
 
         [Fact]
@@ -88,6 +98,7 @@ namespace FreightApp.Tests
             var b = new Browser();
             var r = Route(b);
             Landed(Masters.Contract(b, r[0], r[1], "Apr-24", 1500, new DateTime(2024, 4, 5)), b, Saved, "Contracts");
+            Landed(b.Post("/Freight/contr_Create_save", "MONTYR", "Apr-24", "AMOUNT", "1600"), b, "Blanks not allowed", "Contracts");
             string row = "<td>" + r[0] + "</td><td>" + r[1] + "</td><td>Apr-24</td><td>1500</td><td>05/04/2024</td>";
             Assert.Contains(row, b.Get("/Freight/contr_list?veh=" + r[0] + "&dest=" + r[1]));
             Assert.Contains(row, b.Get("/Freight/contr_list?veh=&dest=" + r[1]));

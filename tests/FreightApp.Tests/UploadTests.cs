@@ -136,11 +136,13 @@ namespace FreightApp.Tests
             Assert.Equal("3333.33", Item(b, lr.Mats[0])[7]);
             Assert.Equal("6666.67", Item(b, lr.Mats[1])[8]);
 
-            // knkmodal writes the other charges and the notes on the invoice.
+            // knkmodal writes the freight, other charges, penalty and notes on the invoice, and its total.
             Assert.Equal("", b.Submit(b.Get("/Freight/cost_statement"), "knkmodal",
-                "lrno", lr.LrNo, "otherc", "250", "frt", "1", "dnote", "No space", "pnote", "Late delivery", "pnlty", "0"));
+                "lrno", lr.LrNo, "otherc", "250", "frt", "9000", "dnote", "No space", "pnote", "Late delivery", "pnlty", "120"));
             string cost = b.Get("/Freight2/get_coststate?lrno=" + lr.LrNo);
-            Assert.Equal("250", Uploads.Row(cost, "Other charges")[3]);
+            Assert.Equal(new[] { "Freight", "9000", "Other charges", "250" }, Uploads.Row(cost, "Other charges"));
+            Assert.Equal("120", Uploads.Row(cost, "Penalty")[3]);
+            Assert.Equal("9250", Uploads.Row(cost, "Total Freight")[1]);
             Assert.Equal(new[] { "Detention note", "No space", "Penalty note", "Late delivery" }, Uploads.Row(cost, "Detention note"));
 
             // create_trans adds a billed invoice with the contract and the empty-load loss 10000 - 10000 / 100 x 3;
