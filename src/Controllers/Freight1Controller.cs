@@ -35,14 +35,14 @@ namespace FreightApp.Controllers
             ViewBag.edt = endt.ToString();
             ViewBag.trans = trans;
 
-            if (stdt != null || endt != null || trans != "")
+            if (stdt != null || endt != null || !string.IsNullOrEmpty(trans))
             {
-                if (stdt == null && endt == null && trans != "")
+                if (stdt == null && endt == null && !string.IsNullOrEmpty(trans))
                 {
                     sale = sale.Where(c => c.VENDOR == trans).OrderByDescending(c=>c.STATUS).ToList();
 
                 }
-                else if (stdt != null && endt != null && trans == "")
+                else if (stdt != null && endt != null && string.IsNullOrEmpty(trans))
                 {
                     sale = sale.Where(c => c.BILL_DT >= stdt && c.BILL_DT <= endt).OrderByDescending(c => c.STATUS).ToList();
                 }
@@ -60,7 +60,7 @@ namespace FreightApp.Controllers
             List<SALES> sale = new List<SALES>();
             if (sid != 0)
             {
-                var inv = db.SALES.Find(sid).REF_NO;
+                var inv = db.SALES.Find(sid)?.REF_NO;
                 if (inv != null)
                 {
                     sale = db.SALES.Where(c => c.REF_NO == inv).ToList();
@@ -88,10 +88,12 @@ namespace FreightApp.Controllers
             
                 TRANSINVOICE trn = lrrcp.FirstOrDefault();
 
-                var slc = sl.Where(c => c.LR_NO == trn.LR_NO).FirstOrDefault();
-                string lcn = slc.LCN_SHIP_PARTY;
+                var slc = sl.Where(c => c.LR_NO == trn?.LR_NO).FirstOrDefault();
+                string lcn = slc?.LCN_SHIP_PARTY;
 
                 var trm = db.KM_M.Where(c => c.DESTINATION == lcn).SingleOrDefault();
+                if (trn == null || slc == null || trm == null)
+                    return street;
                 int trn_cd = Convert.ToInt32(trm.TRANSIT_TM);
                 DateTime blldt = DateTime.ParseExact(slc.BILL_DT,@"dd/MM/yyyy",System.Globalization.CultureInfo.InvariantCulture);
 
@@ -146,19 +148,19 @@ namespace FreightApp.Controllers
         public string updateDtInvoice(string id, string repdt, string unldt , string note)
         {
             string fs = "Fail";
-            string ses = Session["userid"].ToString();
+            string ses = Session["userid"]?.ToString();
             if (ses != null && ses != "" && id != null && id != "" && repdt != null && repdt != "" && unldt != null && unldt != "")
             {
                 long idd = Convert.ToInt32(id);
                 
                 var tnivs = db.TRANSINVOICE.Find(idd);
-                List<SALES> sales = db.SALES.Where(c => c.LR_NO == tnivs.LR_NO).ToList();
+                List<SALES> sales = tnivs == null ? new List<SALES>() : db.SALES.Where(c => c.LR_NO == tnivs.LR_NO).ToList();
                 if (tnivs != null)
                 {
                     tnivs.UPDATED_BY = ses;
                     tnivs.UNL_DT = Convert.ToDateTime(unldt);
                     tnivs.REP_DT = Convert.ToDateTime(repdt);
-                    tnivs.UPDATED_DT = DateTime.Today.ToString().Substring(0, 10);
+                    tnivs.UPDATED_DT = DateTime.Today.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                     tnivs.STATUS = "Y";
                     tnivs.NOTE = note;
                     db.Entry(tnivs).State = System.Data.Entity.EntityState.Modified;
@@ -190,7 +192,7 @@ namespace FreightApp.Controllers
                             int sm = Convert.ToInt32(sales.Select(c => c.BOX_QTY).Sum());
                             if (sm == 0)
                             {
-                                sss.FREIGHT = 0;
+                                sss.FREIGHT_T = 0;
                             }
                             else
                             {

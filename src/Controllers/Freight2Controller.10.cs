@@ -174,7 +174,7 @@ namespace FreightApp.Controllers
             else if (rep == "transviewrep")
             {
                 List<TRANSINVOICE> lr = new List<TRANSINVOICE>();
-                if (trans != "") { lr = (from c in db.TRANSINVOICE where c.VENDOR == trans && c.BILL_DT >= stdt && c.BILL_DT <= endt orderby c.BILL_DT select c).ToList(); }
+                if (!string.IsNullOrEmpty(trans)) { lr = (from c in db.TRANSINVOICE where c.VENDOR == trans && c.BILL_DT >= stdt && c.BILL_DT <= endt orderby c.BILL_DT select c).ToList(); }
                 else { lr = (from c in db.TRANSINVOICE where c.BILL_DT >= stdt && c.BILL_DT <= endt orderby c.BILL_DT select c).ToList(); }
 
                 sw.WriteLine(@"""Transporter Code"","" Name"",""Reporting Date & Time"",""Releasing Date & Time"","" Status"",""Updated By "",""Updated Date"",""Note"", ""Lr No"",""Bill Date""");

@@ -29,16 +29,16 @@ namespace FreightApp.Controllers
 
             ViewBag.lrno = lrno;
             ViewBag.totalboxes = ListSALES.Select(c => c.BOX_QTY).Sum();
-            ViewBag.vencode = ListSALES.FirstOrDefault().VENDOR;
-            ViewBag.venname = ListSALES.FirstOrDefault().TRANS_NAME;
-            ViewBag.VehicleNo = ListSALES.FirstOrDefault().VEH_NO;
+            ViewBag.vencode = ListSALES.FirstOrDefault()?.VENDOR;
+            ViewBag.venname = ListSALES.FirstOrDefault()?.TRANS_NAME;
+            ViewBag.VehicleNo = ListSALES.FirstOrDefault()?.VEH_NO;
             ViewBag.boxqty = ListSALES.Select(c => c.BOX_QTY).Sum();
-            ViewBag.Customer = ListSALES.FirstOrDefault().NAME_SHIP_PARTY;
-            ViewBag.location = ListSALES.FirstOrDefault().LCN_SHIP_PARTY;
-            ViewBag.veh = ListSALES.FirstOrDefault().MNS_TRANSTY;
-            ViewBag.lr = ListSALES.FirstOrDefault().LR_NO;
-            // Only the first invoice row with this LR number is read.
-            var eTRANSINVOICE = db.TRANSINVOICE.Where(c => c.LR_NO == lrno).FirstOrDefault();
+            ViewBag.Customer = ListSALES.FirstOrDefault()?.NAME_SHIP_PARTY;
+            ViewBag.location = ListSALES.FirstOrDefault()?.LCN_SHIP_PARTY;
+            ViewBag.veh = ListSALES.FirstOrDefault()?.MNS_TRANSTY;
+            ViewBag.lr = ListSALES.FirstOrDefault()?.LR_NO;
+            // Only the first invoice row with this LR number is read; with none yet, its fields show empty.
+            var eTRANSINVOICE = db.TRANSINVOICE.Where(c => c.LR_NO == lrno).FirstOrDefault() ?? new TRANSINVOICE();
 
             ViewBag.penalty = eTRANSINVOICE.PENALTY;
             ViewBag.detn = eTRANSINVOICE.DETENTION;

@@ -29,6 +29,8 @@ namespace FreightApp.Tests
             string page = b.Get(link);
             Assert.Equal(new[] { "Total Freight", "9000", "Status", "N" }, Uploads.Row(page, "Total Freight"));
             Assert.Equal(new[] { "Empty loss", "900", "Bill No.", "" }, Uploads.Row(page, "Empty loss"));
+            // An LR number with no items shows an empty cost state.
+            Assert.Equal(new[] { "Total Freight", "", "Status", "" }, Uploads.Row(b.Get("/Freight2/get_coststate?lrno=" + lr.LrNo + "X"), "Total Freight"));
 
             Assert.Equal("Success", Save(b, lr.LrNo, "dtn", "500"));
             Assert.Equal("Success", Save(b, lr.LrNo, "otherc", "250"));

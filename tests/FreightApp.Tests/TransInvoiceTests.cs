@@ -59,6 +59,7 @@ namespace FreightApp.Tests
             // By dates, with and without the vendor.
             Assert.NotEmpty(Uploads.Row(Filter(b, "", day, day), lr.LrNo));
             Assert.Empty(Uploads.Row(Filter(b, "", next, next), lr.LrNo));
+            Assert.NotEmpty(Uploads.Row(b.Submit(b.Get("/Freight1/TransView"), "TransView", "stdt", day, "endt", day), lr.LrNo));
             Assert.NotEmpty(Uploads.Row(Filter(b, lr.Vendor, day, next), lr.LrNo));
             Assert.DoesNotContain("name=\"id\"", Filter(b, lr.Vendor, next, next));
         }
@@ -124,6 +125,9 @@ namespace FreightApp.Tests
             var lines = File.ReadAllLines(path);
             Assert.StartsWith("\"Transporter\",\"STP Code\"", lines[0]);
             Assert.Contains(lines, l => l.StartsWith("\"" + lr.Vendor + "\",\"" + lr.ShipTo + "\"") && l.Contains("\"" + lr.LrNo + "\""));
+            // With no vendor given, the invoice list holds every vendor's invoices of the range.
+            path = b.Submit(b.Get("/Freight1/TransView"), "dwnrep1", "stdt", day, "endt", day, "rep", "transviewrep");
+            Assert.Contains(File.ReadAllLines(path), l => l.StartsWith("\"" + lr.Vendor + "\",") && l.Contains("\"" + lr.LrNo + "\""));
         }
     }
 }
