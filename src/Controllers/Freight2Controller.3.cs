@@ -87,17 +87,14 @@ namespace FreightApp.Controllers
 
 
                 // Only the first SALES row for this LR_NO supplies the ship-to, billing and
-                // vehicle fields; an invoice with no SALES row makes ss null and the reads below
-                // throw.
+                // vehicle fields; an invoice with no SALES row leaves them empty.
                 SALES ss = db.SALES.Where(c => (t.LR_NO) == (c.LR_NO)).FirstOrDefault();
                 var sslist = db.SALES.Where(c => (t1.LR_NO) == (c.LR_NO)).Select(c => c.REF_NO).ToArray();
                 string str = "";
                 foreach (var s in sslist)
                 {
-                    // The check is a substring test on the joined text, not a test against whole
-                    // entries, so a REF_NO that occurs inside one already added is skipped, e.g.
-                    // "12" after "312".
-                    if (!str.Contains(s) )
+                    // The check is against whole entries, so "12" after "312" is still added.
+                    if (!str.Split(',').Contains(s) )
                     {
                     str += "," + s;
                     }
@@ -105,13 +102,13 @@ namespace FreightApp.Controllers
                 // Removes the leading comma: ",A,B" becomes "A,B". An empty list leaves str as "".
                 if (str.Length > 1) { str = str.Substring(1, str.Length - 1); }
 
-                t1.STP_CODE = ss.SHIP_TO_PARTY;
+                t1.STP_CODE = ss?.SHIP_TO_PARTY;
                 
-                t1.STP_NAME = ss.NAME_SHIP_PARTY;
-                t1.STP_LCN = ss.LCN_SHIP_PARTY;
-                t1.BILL_DOC = ss.BILLING_DOC;
-                t1.VEH_NO = ss.VEH_NO;
-                t1.BOX_QTY = Convert.ToInt32(ss.BOX_QTY);
+                t1.STP_NAME = ss?.NAME_SHIP_PARTY;
+                t1.STP_LCN = ss?.LCN_SHIP_PARTY;
+                t1.BILL_DOC = ss?.BILLING_DOC;
+                t1.VEH_NO = ss?.VEH_NO;
+                t1.BOX_QTY = Convert.ToInt32(ss?.BOX_QTY);
                 t1.REFERENCE = str;
                 LSTREP.Add(t1);
             }
@@ -153,7 +150,7 @@ namespace FreightApp.Controllers
                 string str = ""; 
                 foreach (var s in refno)
                 {
-                    if (!str.Contains(s))
+                    if (!str.Split(',').Contains(s))
                     {
                         str += "," + s;
                     }
@@ -162,18 +159,16 @@ namespace FreightApp.Controllers
                 string str1 = "";
                 foreach (var s in billdoc)
                 {
-                    if (!str1.Contains(s))
+                    if (!str1.Split(',').Contains(s))
                     {
                         str1 += "," + s;
                     }
                 }
-                // Unlike the REF_NO list, there is no length guard here, so an empty billdoc list
-                // makes Substring(1, -1) throw.
-                str1 = str1.Substring(1, str1.Length - 1);
+                if (str1.Length > 1) { str1 = str1.Substring(1, str1.Length - 1); } else { str1 = ""; }
 
                 // Customer and location come from the first matching SALES row; with no match,
-                // FirstOrDefault returns null and this line throws.
-                t1.CUSTOMER = ss.FirstOrDefault().NAME_SHIP_PARTY ;
+                // they stay empty.
+                t1.CUSTOMER = ss.FirstOrDefault()?.NAME_SHIP_PARTY ;
                 t1.BILL_DOC = str1;
                 t1.REF_NO = str;
 
@@ -181,9 +176,9 @@ namespace FreightApp.Controllers
                 t1.REPORTING_DT = t.REP_DT + "";
                 t1.RELEASING_DT = t.UNL_DT + "";
                 t1.CUSTOMERCODE = t.VENDOR;
-                t1.LOCATION = ss.FirstOrDefault().LCN_SHIP_PARTY;
+                t1.LOCATION = ss.FirstOrDefault()?.LCN_SHIP_PARTY;
                 // This picks the first invoice sharing t's LR_NO, which can be a different invoice
-                // from t, so the detention note may come from another bill with the same LR_NO.
+                // from t; the detention note below is t's own.
                 var ts =db.TRANSINVOICE.Where(c => (t.LR_NO) == (c.LR_NO)).FirstOrDefault();
                 t1.DETENTION = Convert.ToDouble(t.DETENTION);
                 t1.LR_NO = t.LR_NO;
@@ -196,7 +191,7 @@ namespace FreightApp.Controllers
                 }
                 else
                 {
-                    t1.DETENTION_Note = ts.DETN_NOTE;
+                    t1.DETENTION_Note = t.DETN_NOTE;
                 }  
 
                 det = det + t1.DETENTION;

@@ -97,8 +97,9 @@ namespace FreightApp.Controllers
             ViewBag.totveh = Math.Round(Convert.ToDouble(group.Select(c => c.NO_VEH).Sum()), 0);
             ViewBag.totdel = Math.Round(Convert.ToDouble(group.Select(c => c.DEL_DELAY).Sum()), 0);
             ViewBag.totdet = Math.Round(Convert.ToDouble(group.Select(c => c.DETNNOVEH).Sum()), 0);
-            ViewBag.peredel = Math.Round(Convert.ToDouble((group.Select(c => c.DEL_DELAY).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
-            ViewBag.peredet = Math.Round(Convert.ToDouble((group.Select(c => c.DETNNOVEH).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
+            // An empty range has no vehicles, so its percentages are 0, as a row's are.
+            ViewBag.peredel = group.Count == 0 ? 0 : Math.Round(Convert.ToDouble((group.Select(c => c.DEL_DELAY).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
+            ViewBag.peredet = group.Count == 0 ? 0 : Math.Round(Convert.ToDouble((group.Select(c => c.DETNNOVEH).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
 
             return group;
         }
@@ -123,25 +124,25 @@ namespace FreightApp.Controllers
             foreach (var t in ot)
             {
                 // The first SALES row for the LR number supplies the vendor and ship-to details
-                // for the row.
+                // for the row; with none they stay empty.
                 SALES oi = db.SALES.Where(c => c.LR_NO == t.LR_NO).FirstOrDefault();
                 VEHUTILREP Oexcel = new VEHUTILREP();
                 Oexcel.ID = t.ID;
-                Oexcel.VENDOR = oi.TRANS_NAME;
-                Oexcel.VENDOR_ID = oi.VENDOR;
+                Oexcel.VENDOR = oi?.TRANS_NAME;
+                Oexcel.VENDOR_ID = oi?.VENDOR;
                 // This date is overwritten further down by the SALES billing date, so the SALES
                 // value is what gets reported.
                 Oexcel.BILL_DT = Convert.ToString(t.BILL_DT).Substring(0, 10);
             Oexcel.ACT_LOADED = Convert.ToInt32(t.BOX_QTY_T);
-                Oexcel.STP_CODE = oi.SHIP_TO_PARTY;
-                Oexcel.STP_NAME = oi.NAME_SHIP_PARTY;
-                Oexcel.STP_LCN = oi.LCN_SHIP_PARTY;
-                Oexcel.BILL_DOC = oi.BILLING_DOC;
-                Oexcel.BILL_DT = oi.BILL_DT;
+                Oexcel.STP_CODE = oi?.SHIP_TO_PARTY;
+                Oexcel.STP_NAME = oi?.NAME_SHIP_PARTY;
+                Oexcel.STP_LCN = oi?.LCN_SHIP_PARTY;
+                Oexcel.BILL_DOC = oi?.BILLING_DOC;
+                Oexcel.BILL_DT = oi?.BILL_DT;
                 Oexcel.LOADABILITY = Convert.ToInt32(t.LOADABILITY);
                 Oexcel.EMP_LS = Math.Round(Convert.ToDouble(t.EMP_LS), 0);
                 Oexcel.EMP_LS_RSN = t.EMP_LS_RSN;
-                Oexcel.LR_NO = oi.LR_NO;
+                Oexcel.LR_NO = oi?.LR_NO;
                 // Every distinct REF_NO under the same LR number is collected into one
                 // comma-separated string.
                 var Reference1 = db.SALES.Where(c => c.LR_NO == Oexcel.LR_NO).Select(c => c.REF_NO).Distinct().ToArray();

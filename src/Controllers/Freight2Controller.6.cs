@@ -40,15 +40,15 @@ namespace FreightApp.Controllers
                     t1.VENDOR_ID = t.VENDOR;
                     t1.VENDOR = vendor.Where(c => c.VEN_CODE == t.VENDOR).Select(c => c.VEN_NAME).FirstOrDefault();
                     t1.BILL_DT = Convert.ToString(t.BILL_DT).Substring(0, 10);
-                    t1.STP_CODE = s.SHIP_TO_PARTY;
-                    t1.STP_NAME = s.NAME_SHIP_PARTY;
-                    t1.STP_LCN = s.LCN_SHIP_PARTY;
-                    t1.BILL_DOC = s.BILLING_DOC;
-                    t1.BILL_DT = s.BILL_DT;
+                    t1.STP_CODE = s?.SHIP_TO_PARTY;
+                    t1.STP_NAME = s?.NAME_SHIP_PARTY;
+                    t1.STP_LCN = s?.LCN_SHIP_PARTY;
+                    t1.BILL_DOC = s?.BILLING_DOC;
+                    t1.BILL_DT = s?.BILL_DT;
                     t1.CNTR_AMT = Convert.ToDouble(t.CNTR_AMT);
-                    t1.VEH_NAME = s.MNS_TRANSTY;
-                    t1.LR_NO = s.LR_NO;
-                    t1.DIST_KM = Convert.ToInt32(db.KM_M.Where(c => c.DESTINATION == s.LCN_SHIP_PARTY).Select(c => c.KM).FirstOrDefault());
+                    t1.VEH_NAME = s?.MNS_TRANSTY;
+                    t1.LR_NO = s?.LR_NO;
+                    t1.DIST_KM = Convert.ToInt32(db.KM_M.Where(c => c.DESTINATION == t1.STP_LCN).Select(c => c.KM).FirstOrDefault());
                     t1.FUEL_AVG = (float)Convert.ToDouble(db.VEHICLE_M.Where(c => c.VEH_NAME == t1.VEH_NAME).Select(c => c.VEH_AVG).FirstOrDefault());
                     DateTime Bdt = t.BILL_DT.Value.Date;
 
@@ -79,8 +79,8 @@ namespace FreightApp.Controllers
                         }
                     }
                     // Cost is distance over mileage times price, rounded to whole units; e.g. 300
-                    // km / 4 km per litre * 90 = 6750.
-                    t1.COST_DIE = Math.Round(Convert.ToDouble((t.DIST_KM / t1.FUEL_AVG) * price_d), 0);
+                    // km / 4 km per litre * 90 = 6750. With no mileage it is 0.
+                    t1.COST_DIE = t1.FUEL_AVG == 0 ? 0 : Math.Round(Convert.ToDouble((t.DIST_KM / t1.FUEL_AVG) * price_d), 0);
                     t1.COST_PER = 0;
                     // Percentage is only computed when both freight and contract amount are
                     // positive, avoiding division by zero.

@@ -39,14 +39,14 @@ namespace FreightApp.Controllers
                         DIECOSTFRT.VENDOR_ID = t.VENDOR;
                         DIECOSTFRT.VENDOR = transporter_ms.Where(c => c.VEN_CODE == t.VENDOR).Select(c => c.VEN_NAME).FirstOrDefault();
                         DIECOSTFRT.BILL_DT = (Convert.ToString(t.BILL_DT)).Substring(0, 10);
-                        DIECOSTFRT.STP_CODE = s.SHIP_TO_PARTY; //STPCode
-                        DIECOSTFRT.STP_NAME = s.NAME_SHIP_PARTY;//STPName
-                        DIECOSTFRT.STP_LCN = s.LCN_SHIP_PARTY;//STPLCN
-                        DIECOSTFRT.BILL_DOC = s.BILLING_DOC;
-                        DIECOSTFRT.BILL_DT = s.BILL_DT;
+                        DIECOSTFRT.STP_CODE = s?.SHIP_TO_PARTY; //STPCode
+                        DIECOSTFRT.STP_NAME = s?.NAME_SHIP_PARTY;//STPName
+                        DIECOSTFRT.STP_LCN = s?.LCN_SHIP_PARTY;//STPLCN
+                        DIECOSTFRT.BILL_DOC = s?.BILLING_DOC;
+                        DIECOSTFRT.BILL_DT = s?.BILL_DT;
                         DIECOSTFRT.CNTR_AMT = Convert.ToDouble(t.CNTR_AMT);
-                        DIECOSTFRT.VEH_NAME = s.MNS_TRANSTY;
-                        DIECOSTFRT.LR_NO = s.LR_NO;
+                        DIECOSTFRT.VEH_NAME = s?.MNS_TRANSTY;
+                        DIECOSTFRT.LR_NO = s?.LR_NO;
                         DIECOSTFRT.DIST_KM = 0;
                         DIECOSTFRT.FUEL_AVG = 0;
                         // Freight is the sum over every sales row with this LR number, while the
@@ -66,15 +66,15 @@ namespace FreightApp.Controllers
                         DIECOSTFRT.VENDOR_ID = t.VENDOR;
                         DIECOSTFRT.VENDOR = transporter_ms.Where(c => c.VEN_CODE == t.VENDOR).Select(c => c.VEN_NAME).FirstOrDefault();
                         DIECOSTFRT.BILL_DT = (Convert.ToString(t.BILL_DT)).Substring(0, 10);
-                        DIECOSTFRT.STP_CODE = s.SHIP_TO_PARTY; //STPCode
-                        DIECOSTFRT.STP_NAME = s.NAME_SHIP_PARTY;//STPName
-                        DIECOSTFRT.STP_LCN = s.LCN_SHIP_PARTY;//STPLCN
-                        DIECOSTFRT.BILL_DOC = s.BILLING_DOC;
-                        DIECOSTFRT.BILL_DT = s.BILL_DT;
+                        DIECOSTFRT.STP_CODE = s?.SHIP_TO_PARTY; //STPCode
+                        DIECOSTFRT.STP_NAME = s?.NAME_SHIP_PARTY;//STPName
+                        DIECOSTFRT.STP_LCN = s?.LCN_SHIP_PARTY;//STPLCN
+                        DIECOSTFRT.BILL_DOC = s?.BILLING_DOC;
+                        DIECOSTFRT.BILL_DT = s?.BILL_DT;
                         DIECOSTFRT.CNTR_AMT = Convert.ToDouble(t.CNTR_AMT);
-                        DIECOSTFRT.VEH_NAME = s.MNS_TRANSTY;
-                        DIECOSTFRT.LR_NO = s.LR_NO;
-                        DIECOSTFRT.DIST_KM = Convert.ToInt32(db.KM_M.Where(c => c.DESTINATION == s.LCN_SHIP_PARTY).Select(c => c.KM).FirstOrDefault());
+                        DIECOSTFRT.VEH_NAME = s?.MNS_TRANSTY;
+                        DIECOSTFRT.LR_NO = s?.LR_NO;
+                        DIECOSTFRT.DIST_KM = Convert.ToInt32(db.KM_M.Where(c => c.DESTINATION == DIECOSTFRT.STP_LCN).Select(c => c.KM).FirstOrDefault());
                         DIECOSTFRT.FUEL_AVG = (float)Convert.ToDouble(db.VEHICLE_M.Where(c => c.VEH_NAME == DIECOSTFRT.VEH_NAME).Select(c => c.VEH_AVG).FirstOrDefault());
                         double priceD = 0.0;
                         if (diesel.Count != 0)
@@ -109,8 +109,9 @@ namespace FreightApp.Controllers
                             }
                         }
                         // Diesel cost is distance divided by the vehicle's mileage, times the
-                        // price, rounded to a whole amount, e.g. 300 / 4 * 90 = 6750.
-                        DIECOSTFRT.COST_DIE = Math.Round(Convert.ToDouble((t.DIST_KM / DIECOSTFRT.FUEL_AVG) * priceD), 0);
+                        // price, rounded to a whole amount, e.g. 300 / 4 * 90 = 6750. With no
+                        // mileage it is 0.
+                        DIECOSTFRT.COST_DIE = DIECOSTFRT.FUEL_AVG == 0 ? 0 : Math.Round(Convert.ToDouble((t.DIST_KM / DIECOSTFRT.FUEL_AVG) * priceD), 0);
                         DIECOSTFRT.COST_PER = 0;
                         // The percentage is only worked out when both freight and contract amounts
                         // are positive, so a zero contract amount never becomes a divisor.
@@ -135,13 +136,14 @@ namespace FreightApp.Controllers
                 }
                 else
                 {
-                    ViewBag.avgper = '0';
+                    ViewBag.avgper = 0m;
                 }
                 ViewBag.frt_t = Math.Round(Convert.ToDouble(diecocostList.Select(c => c.FRT_TOTAL).Sum()), 0);
             }
             catch (Exception ex)
             {
                 var e = ex.Message;
+                throw;
             }
             return diecocostList;
         }

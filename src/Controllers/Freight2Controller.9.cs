@@ -12,8 +12,8 @@ namespace FreightApp.Controllers
     {
         /// <summary>
         /// Builds one cost-versus-recovery row per transport invoice billed between stdt and endt
-        /// inclusive, and puts the rounded column totals in ViewBag. Each invoice needs at least
-        /// one SALES row with the same LR_NO, or the FirstOrDefault calls below throw.
+        /// inclusive, and puts the rounded column totals in ViewBag. An invoice with no SALES row
+        /// with the same LR_NO leaves the ship-to fields empty.
         /// </summary>
         public List<COSTVsRECOVREP> Get_Cosac_rep(DateTime stdt, DateTime endt)
         {
@@ -27,19 +27,17 @@ namespace FreightApp.Controllers
             { 
                 COSTVsRECOVREP vr = new COSTVsRECOVREP();
                 var sales = db.SALES.Where(c => c.LR_NO == o.LR_NO).ToList();
-                vr.STP_CODE = sales.FirstOrDefault().SHIP_TO_PARTY;
-                vr.STP_NAME = sales.FirstOrDefault().NAME_SHIP_PARTY;
-                vr.STP_LCN = sales.FirstOrDefault().LCN_SHIP_PARTY;
-                vr.BILL_DOC = sales.FirstOrDefault().LR_NO;
-                vr.BILL_DT = sales.FirstOrDefault().BILL_DT;
+                vr.STP_CODE = sales.FirstOrDefault()?.SHIP_TO_PARTY;
+                vr.STP_NAME = sales.FirstOrDefault()?.NAME_SHIP_PARTY;
+                vr.STP_LCN = sales.FirstOrDefault()?.LCN_SHIP_PARTY;
+                vr.BILL_DOC = sales.FirstOrDefault()?.LR_NO;
+                vr.BILL_DT = sales.FirstOrDefault()?.BILL_DT;
                 var refs = sales.Select(c => c.REF_NO).ToArray();
                 string refss = "";
                 foreach (var r in refs)
                 {
-                    // The check is a substring test on the joined text, so a reference that is
-                    // contained in one already added is skipped as well as an exact duplicate. A
-                    // null REF_NO also makes Contains throw.
-                    if (!refss.Contains(r))
+                    // The check is against whole entries, so only an exact duplicate is skipped.
+                    if (!refss.Split(',').Contains(r))
                         refss = refss + ',' + r;
                 }
                 // Every added reference starts with a comma. Dropping the first character turns
@@ -53,10 +51,10 @@ namespace FreightApp.Controllers
                 // Recovered freight is the sum of FRT_AFT_ST over all sales lines on this LR_NO,
                 // rounded to whole units.
                 vr.FRT_RECOV = Math.Round(Convert.ToDouble(sales.Select(c => c.FRT_AFT_ST).Sum()),0);
-                // Short and excess are the same difference with opposite signs, so exactly one is
-                // positive. With paid 1200 and recovered 1000, short is 200 and excess is -200.
-                vr.SHORT_RECOV = Math.Round(Convert.ToDouble(vr.FRT_PAID - vr.FRT_RECOV),0);
-                vr.EXCESS_RECOV =Math.Round( Convert.ToDouble(vr.FRT_RECOV - vr.FRT_PAID),0);
+                // Short and excess are the same difference with opposite signs, and the negative one
+                // shows 0. With paid 1200 and recovered 1000, short is 200 and excess is 0.
+                vr.SHORT_RECOV = Math.Max(0, Math.Round(Convert.ToDouble(vr.FRT_PAID - vr.FRT_RECOV),0));
+                vr.EXCESS_RECOV = Math.Max(0, Math.Round( Convert.ToDouble(vr.FRT_RECOV - vr.FRT_PAID),0));
                 new_obj.Add(vr);
             }
             // These totals are summed from values already rounded per row, so they can differ from

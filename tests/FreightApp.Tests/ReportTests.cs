@@ -56,7 +56,7 @@ namespace FreightApp.Tests
             // Budget for May: quantity 1000, freight 1020 / 5 x 100; actual: 900 billed, freight 9500.
             Assert.Equal(new[] { "1000", "900", "20400", "9500", "100", "10900" }, Row("Bua_rep", lr.Hier).Skip(5));
             // Paid 9500 against two items' 100.5 recovered.
-            Assert.Equal(new[] { "9500", "201", "9299", "-9299" }, Row("Cosac_rep", lr.LrNo).Skip(6));
+            Assert.Equal(new[] { "9500", "201", "9299", "0" }, Row("Cosac_rep", lr.LrNo).Skip(6));
             Assert.Equal(new[] { "3167", lr.LrNo, "3000" }, Row("Scfrt_rep", lr.Mats[0]).Skip(8));
             Assert.Equal(new[] { "6333", lr.LrNo, "6000" }, Row("Scfrt_rep", lr.Mats[1]).Skip(8));
 
@@ -68,8 +68,20 @@ namespace FreightApp.Tests
                 Assert.DoesNotContain("<td>", page);
                 var total = Uploads.Row(page, "colspan");
                 Assert.Equal("Total", total[0]);
-                Assert.All(total.Skip(1), c => Assert.Contains(c, new[] { "0", "", "NaN" }));
+                Assert.All(total.Skip(1), c => Assert.Contains(c, new[] { "0", "" }));
             }
+        }
+
+        [Fact]
+        public void DieselReportsCostNothingForAVehicleWithNoFuelAverage()
+        {
+            var b = new Browser();
+            var d = new DateTime(2040 + Rnd.Next(50), 7, 1 + Rnd.Next(31));
+            var lr = Uploads.Sale(b, Uploads.SetUp(b, billDate: d.ToString("dd/MM/yyyy"), average: "0.0"), 10);
+            Assert.Contains("All records uploaded Successfully", lr.Feedback);
+            string day = d.ToString("yyyy-MM-dd");
+            Assert.Equal(new[] { "500", "9000", "0", "0" }, Uploads.Row(Report(b, "Dieco_rep", day, day), lr.LrNo).Skip(9).Take(4));
+            Assert.Equal(new[] { "0", "9000" }, Uploads.Row(Report(b, "DiecoFrt_rep", day, day), lr.LrNo).Where((c, i) => i == 12 || i == 14));
         }
 
         [Fact]

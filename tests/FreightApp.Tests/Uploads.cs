@@ -26,10 +26,10 @@ namespace FreightApp.Tests
 
         /// <summary>
         /// Creates a new transporter (with its login), vehicle, zone, distance and a contract of
-        /// amount for the destination, vehicle and the April-to-March year of billDate (dd/MM/yyyy),
-        /// updated on 1 April of that year. Nothing is uploaded yet.
+        /// amount for the destination, vehicle (of this fuel average) and the April-to-March year of
+        /// billDate (dd/MM/yyyy), updated on 1 April of that year. Nothing is uploaded yet.
         /// </summary>
-        public static Shipment SetUp(Browser b, double amount = 9000, int loadability = 100, string billDate = "15/06/2024")
+        public static Shipment SetUp(Browser b, double amount = 9000, int loadability = 100, string billDate = "15/06/2024", string average = "5")
         {
             string u = Browser.Unique();
             var bill = DateTime.ParseExact(billDate, "dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -40,7 +40,7 @@ namespace FreightApp.Tests
                 Lr = u, Ref = "INV" + u, ShipTo = "C" + u, SoldTo = "C" + u, Hier = "H" + u
             };
             Masters.Transporter(b, lr.Vendor);
-            Masters.Vehicle(b, lr.Vehicle, loadability);
+            Masters.Vehicle(b, lr.Vehicle, loadability, average);
             Masters.Zone(b, lr.State, "Z" + u);
             Masters.Distance(b, lr.State, lr.Destination);
             Masters.Contract(b, lr.Vehicle, lr.Destination, lr.Montyr, amount, new DateTime(fy, 4, 1));
