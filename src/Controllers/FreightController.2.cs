@@ -187,9 +187,10 @@ namespace FreightApp.Controllers
                     }
                     string mony = "Apr-" + b1;
 
-                    // One TRANSINVOICE is made per LR number, tied to the first row seen. The LR
-                    // is marked done only when the save wrote exactly one row.
-                    if (!SAVED.Contains(ss.LR_NO))
+                    // One TRANSINVOICE is made per LR number, tied to the first row seen, unless
+                    // the LR already has one. The LR is marked done only when the save wrote
+                    // exactly one row.
+                    if (!SAVED.Contains(ss.LR_NO) && db.TRANSINVOICE.Where(c => c.LR_NO == ss.LR_NO).Count() == 0)
                     {
                         TRANSINVOICE tran = new TRANSINVOICE();
                         tran.SALES_ID = ss.ID;
@@ -263,11 +264,11 @@ namespace FreightApp.Controllers
                         cont_amt = Convert.ToDouble(getContract(contmm, dtt).AMOUNT);
 
 
-                        if (cl.Where(c => c.DESTINATION == ss.LCN_SHIP_PARTY && c.VEH_NAME == ss.MNS_TRANSTY && c.MONTYR == mony).Select(c => c.AMOUNT).FirstOrDefault().ToString() == null)
+                        if (cl.Where(c => c.DESTINATION == ss.LCN_SHIP_PARTY && c.VEH_NAME == ss.MNS_TRANSTY && c.MONTYR == mony).Select(c => c.AMOUNT).FirstOrDefault() == null)
                         {
                             msg = "No data Uploaded...Please check Contract Master for " + tran.LR_NO;
                             delsal(lr_no);
-                            continue;
+                            break;
                         }
 
 

@@ -119,11 +119,10 @@ namespace FreightApp.Controllers
                 result.LAST_UPD_BY = Session["userid"].ToString();
                
                 // Only existing stored budgets are checked, not earlier rows of the same file; a
-                // row is rejected when exactly one stored budget has the same year and hierarchy
-                // ID.
+                // row is rejected when a stored budget has the same year and hierarchy ID.
                 int count = db.BUDGET.Where(c => c.YEAR == result.YEAR && c.HIE_M_ID == result.HIE_M_ID).ToList().Count();
 
-               if (count == 1)
+               if (count >= 1)
                     {
                         errmsg = "Duplicate records found in file...Please check for row no."+cnt;
                         // The first stored duplicate ends the whole import; cnt is the 1-based
@@ -205,7 +204,7 @@ namespace FreightApp.Controllers
                 DateTime DatesVF = new DateTime();
                 var result1 = new CONTRACT_M();
                 result1.VEH_NAME = dr.ItemArray[0].ToString();
-                result1.AMOUNT = Convert.ToDouble(dr.ItemArray[1].ToString().Replace("\"", "").Replace(",", " "));
+                result1.AMOUNT = Convert.ToDouble(dr.ItemArray[1].ToString().Replace("\"", "").Replace(",", ""));
                 result1.DESTINATION = dr.ItemArray[2].ToString().Replace("\"", "").Trim();
                 // Dates must be exactly dd/MM/yyyy, for example 05/04/2021; any other form throws
                 // FormatException and aborts the import.
@@ -220,9 +219,9 @@ namespace FreightApp.Controllers
                 // A contract is matched in the database by destination, vehicle and April-to-March
                 // year, then compared on the exact update date below.
                 var fndcntr = db.CONTRACT_M.Where(c => (c.DESTINATION == result1.DESTINATION) && (c.VEH_NAME == result1.VEH_NAME) && (c.MONTYR == result1.MONTYR)).ToList();
-                // Rows already read from this file are matched on the update date alone, whatever
-                // the vehicle or destination.
-                var fndrindc = lhm.Where(rr => rr.DTUPDATED == result1.DTUPDATED).ToList();
+                // Rows already read from this file are matched on vehicle, destination and update
+                // date.
+                var fndrindc = lhm.Where(rr => rr.DTUPDATED == result1.DTUPDATED && rr.VEH_NAME == result1.VEH_NAME && rr.DESTINATION == result1.DESTINATION).ToList();
                 if (fndcntr.Count > 0)
                 {
                     foreach (var v in fndcntr)

@@ -165,7 +165,7 @@ namespace FreightApp.Controllers
         public string validateFN(string fn, string procname)
         {
             string val = "";
-            if (!fn.Contains(procname) || !fn.Contains(".csv"))
+            if (!fn.Contains(procname) || !fn.ToLower().Contains(".csv"))
             {
                 val = "File Name is not Correct.File Name Should contain " + procname + "and extension should be .CSV";
             }
@@ -482,7 +482,7 @@ namespace FreightApp.Controllers
                         }
 
                     }
-                    else if (dt1.Length > 10)
+                    else if (c[j].ToString().Length != 10)
                     {
                         val = "date is not correct";
                     }
@@ -495,8 +495,8 @@ namespace FreightApp.Controllers
                         string sslash = c[j].ToString().Substring(5, 1);
 
                         string tyear = c[j].ToString().Substring(8, 2);
-                        string year = "20" + tyear;
-                        if (fslash != "/" && sslash != "/")
+                        string year = c[j].ToString().Substring(6, 4);
+                        if (fslash != "/" || sslash != "/")
                         {
                             val = val + "," +  "Row no." + cnt + "and column no." + j + "Date format is incorrect";
                         }

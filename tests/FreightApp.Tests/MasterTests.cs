@@ -113,12 +113,16 @@ namespace FreightApp.Tests
         {
             var b = new Browser();
             var r = Route(b);
+            var r2 = Route(b);
             string u = Browser.Unique(), head = "Vehicle Name,Rate,Destination,UpdatedDate\n";
             b.Get("/Freight/contr_index");
-            string page = b.PostFile("/Freight/File_Upload", "fileupload", "Contract_" + u + ".csv", head + r[0] + ",2100," + r[1] + ",10/03/2025\n");
-            Landed(page, b, "File contains1Records.All records uploaded Successfully.", "Contracts");
+            // A quoted amount with a thousands separator; another route's contract of the same date is no duplicate.
+            string page = b.PostFile("/Freight/File_Upload", "fileupload", "Contract_" + u + ".csv",
+                head + r[0] + ",\"2,100\"," + r[1] + ",10/03/2025\n" + r2[0] + ",1800," + r2[1] + ",10/03/2025\n");
+            Landed(page, b, "File contains2Records.All records uploaded Successfully.", "Contracts");
             Assert.Contains("<td>" + r[0] + "</td><td>" + r[1] + "</td><td>Apr-24</td><td>2100</td><td>10/03/2025</td>",
                 b.Get("/Freight/contr_list?veh=" + r[0] + "&dest=" + r[1]));
+            Assert.Contains("<td>1800</td>", b.Get("/Freight/contr_list?veh=" + r2[0] + "&dest=" + r2[1]));
 
             page = b.PostFile("/Freight/File_Upload", "fileupload", "Contract_" + u + "b.csv",
                 head + r[0] + ",2200," + r[1] + ",11/04/2025\nNOVEH" + u + ",900," + r[1] + ",12/04/2025\n");

@@ -37,6 +37,11 @@ namespace FreightApp.Tests
             // The same invoice again is refused, and the stored items stay.
             Assert.Equal("Duplicate record found for invoice no. " + lr.Ref, Uploads.UploadSales(b, "Again_Sales_Register.csv", Uploads.SalesCsv(lr)));
             Assert.Equal("3000", Item(b, lr.Mats[0])[7]);
+
+            // More items for the same LR keep its one invoice.
+            lr.Ref = "MORE" + lr.Lr;
+            Assert.Contains("All records uploaded Successfully", Uploads.Sale(b, lr, 5).Feedback);
+            Assert.Single(Regex.Matches(b.Post("/Freight1/TransView", "trans", lr.Vendor, "stdt", "", "endt", ""), lr.LrNo).Cast<Match>());
         }
 
         [Fact]
@@ -59,6 +64,9 @@ namespace FreightApp.Tests
             Assert.Equal(" Vehicle name" + lr.Vehicle + " is not present in vehicle master!, Contract  not found for" + lr.Vehicle + " and" + lr.Destination + " in Contract master",
                 Uploads.UploadSales(b, "X_Sales_Register.csv", Uploads.SalesCsv(lr)));
             lr.Vehicle = vehicle;
+
+            lr.BillDate = "5/6/2024";
+            Assert.Equal("date is not correct", Uploads.UploadSales(b, "X_Sales_Register.csv", Uploads.SalesCsv(lr)));
 
             // A bill in the year before the contract's April-to-March year finds no contract.
             lr.BillDate = "15/03/2024";
