@@ -177,9 +177,6 @@ namespace FreightApp.Controllers
                 t1.RELEASING_DT = t.UNL_DT + "";
                 t1.CUSTOMERCODE = t.VENDOR;
                 t1.LOCATION = ss.FirstOrDefault()?.LCN_SHIP_PARTY;
-                // This picks the first invoice sharing t's LR_NO, which can be a different invoice
-                // from t; the detention note below is t's own.
-                var ts =db.TRANSINVOICE.Where(c => (t.LR_NO) == (c.LR_NO)).FirstOrDefault();
                 t1.DETENTION = Convert.ToDouble(t.DETENTION);
                 t1.LR_NO = t.LR_NO;
                 t1.BILL_NO = t.BILL_NO;
