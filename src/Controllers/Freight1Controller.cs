@@ -75,11 +75,7 @@ namespace FreightApp.Controllers
         {
 
             List<SALES> sl = db.SALES.Where(c => c.LR_NO == lrno).OrderBy(c => c.REF_NO).ToList();
-            double[] street = new double[4];
-            street[0] = 0;
-            street[1] = 0;
-            street[2] = 0;
-            street[3] = 0;
+            double[] penDet = new double[4];
 
             decimal dd = new decimal(0);
             var lrrcp = db.TRANSINVOICE.Where(c => c.LR_NO == lrno).ToList();
@@ -93,7 +89,7 @@ namespace FreightApp.Controllers
 
                 var trm = db.KM_M.Where(c => c.DESTINATION == lcn).SingleOrDefault();
                 if (trn == null || slc == null || trm == null)
-                    return street;
+                    return penDet;
                 int trn_cd = Convert.ToInt32(trm.TRANSIT_TM);
                 DateTime blldt = DateTime.ParseExact(slc.BILL_DT,@"dd/MM/yyyy",System.Globalization.CultureInfo.InvariantCulture);
 
@@ -127,22 +123,22 @@ namespace FreightApp.Controllers
                     determ = 0;
                 }
 
-                street[0] = Convert.ToDouble(peno);
-                street[1] = Convert.ToDouble(determ);
+                penDet[0] = peno;
+                penDet[1] = determ;
 
                 if (del.Days < trn_cd)
                 {
-                    street[2] = 0;
+                    penDet[2] = 0;
                 }
                 else
                 {
-                    street[2] = Convert.ToDouble(del.Days - trn_cd);
+                    penDet[2] = del.Days - trn_cd;
                 }
 
-                street[3] = Convert.ToDouble(dd);
+                penDet[3] = Convert.ToDouble(dd);
             
 
-            return street;
+            return penDet;
 
         }
         public string updateDtInvoice(string id, string repdt, string unldt , string note)

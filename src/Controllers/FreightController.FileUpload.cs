@@ -68,8 +68,8 @@ namespace FreightApp.Controllers
                         {
 
                             var conlist = contlist.Where(c => c.VEH_NAME == vehi).ToList();
-                            var Dtime1 = getContract(conlist, BLLDT);
-                            Double contAmt = Convert.ToDouble(Dtime1.AMOUNT); Nullable<Double> conAMt = Dtime1.AMOUNT;
+                            var contract = getContract(conlist, BLLDT);
+                            Nullable<Double> conAMt = contract.AMOUNT;
                            
                             if (!conAMt.HasValue)
                             {
@@ -161,10 +161,10 @@ namespace FreightApp.Controllers
 
             if (conlist.Count > 0)
             {
-                var Dtime = getContract(conlist, result.BILL_DT);
+                var contract = getContract(conlist, result.BILL_DT);
 
 
-                frt = Convert.ToDouble(Dtime.AMOUNT);
+                frt = Convert.ToDouble(contract.AMOUNT);
             }
             else
             {
@@ -175,11 +175,10 @@ namespace FreightApp.Controllers
         }
         public CONTRACT_M getContract(List<CONTRACT_M> contractlist1, string billdt = null)
         {
-            CONTRACT_M con = new CONTRACT_M();
            DateTime  dtt = new DateTime();
            List<CONTRACT_M> contractlist =new List<CONTRACT_M>() ;
 
-            CONTRACT_M Dtime = new CONTRACT_M();
+            CONTRACT_M contract = new CONTRACT_M();
             // The day, month and year parsed here are not used further. The actual comparison uses
             // Convert.ToDateTime, so billdt must also parse under the server culture.
             var dd1 = Convert.ToInt16(billdt.Substring(0, 2));
@@ -200,27 +199,27 @@ namespace FreightApp.Controllers
                 {
 
 
-                    Dtime = contractlist.FirstOrDefault();
+                    contract = contractlist.FirstOrDefault();
 
                 }
                 else if (contractlist.Count > 0)
                 {
 
 
-                    Dtime = contractlist.FirstOrDefault();
+                    contract = contractlist.FirstOrDefault();
                 }
                 else
                 {
 
                     // When every contract was updated after the bill date, the earliest one is
                     // used instead, so a bill that predates all contracts still gets a rate.
-                    Dtime = contractlist1.OrderBy(D => D.DTUPDATED).FirstOrDefault();
+                    contract = contractlist1.OrderBy(D => D.DTUPDATED).FirstOrDefault();
 
                 }
 
 
             }
-            return Dtime;
+            return contract;
 
         }
         public string validatedata(DataTable dt) {
