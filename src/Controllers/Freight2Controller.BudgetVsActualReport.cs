@@ -71,8 +71,8 @@ namespace FreightApp.Controllers
                     {
                         hieagg.BUD_QTY = 0.0;
                         hieagg.BUD_FRT = 0.0;
-                        hieagg.QTY_DIFF = Convert.ToDouble(hieagg.BUD_QTY - hieagg.ACT_QTY);
-                        hieagg.FRT_DIFF = Convert.ToDouble(hieagg.BUD_FRT - hieagg.ACT_FRT);
+                        hieagg.QTY_DIFF = hieagg.BUD_QTY - hieagg.ACT_QTY;
+                        hieagg.FRT_DIFF = hieagg.BUD_FRT - hieagg.ACT_FRT;
                     }
                     else
                     {
@@ -80,8 +80,8 @@ namespace FreightApp.Controllers
                         var budqf = getBudQty(month, bu);
                         hieagg.BUD_QTY = budqf[0];
                         hieagg.BUD_FRT = budqf[1];
-                        hieagg.QTY_DIFF = Convert.ToDouble(hieagg.BUD_QTY - hieagg.ACT_QTY);
-                        hieagg.FRT_DIFF = Convert.ToDouble(hieagg.BUD_FRT - hieagg.ACT_FRT);
+                        hieagg.QTY_DIFF = hieagg.BUD_QTY - hieagg.ACT_QTY;
+                        hieagg.FRT_DIFF = hieagg.BUD_FRT - hieagg.ACT_FRT;
                     }
 
                     
@@ -115,8 +115,8 @@ namespace FreightApp.Controllers
                 var budqf = getBudQty(month, bu);
                 hieagg.BUD_QTY = budqf[0];
                 hieagg.BUD_FRT = budqf[1];
-                hieagg.QTY_DIFF = Convert.ToDouble(hieagg.BUD_QTY - hieagg.ACT_QTY);
-                hieagg.FRT_DIFF = Convert.ToDouble(hieagg.BUD_FRT - hieagg.ACT_FRT);
+                hieagg.QTY_DIFF = hieagg.BUD_QTY - hieagg.ACT_QTY;
+                hieagg.FRT_DIFF = hieagg.BUD_FRT - hieagg.ACT_FRT;
 
 
                 da.Add(hieagg);
@@ -124,14 +124,14 @@ namespace FreightApp.Controllers
 
             
 
-            ViewBag.budtfrt = Math.Round(Convert.ToDouble(da.Select(c => c.BUD_FRT).Sum()), 0);
-            ViewBag.afrt = Math.Round(Convert.ToDouble(da.Select(c => c.ACT_FRT).Sum()), 0);
-            ViewBag.aqty = Math.Round(Convert.ToDouble(da.Select(c => c.ACT_QTY).Sum()), 0);
+            ViewBag.budtfrt = Math.Round(da.Select(c => c.BUD_FRT).Sum(), 0);
+            ViewBag.afrt = Math.Round(da.Select(c => c.ACT_FRT).Sum(), 0);
+            ViewBag.aqty = Math.Round(da.Select(c => c.ACT_QTY).Sum(), 0);
             // Differences are computed from unrounded sums before rounding, so they can differ by
             // one from subtracting the rounded totals.
-            ViewBag.qtydiff = Math.Round(Convert.ToDouble(da.Select(c => c.BUD_QTY).Sum() - da.Select(c => c.ACT_QTY).Sum()), 0);
-            ViewBag.frtdiff = Math.Round(Convert.ToDouble(da.Select(c => c.BUD_FRT).Sum() - da.Select(c => c.ACT_FRT).Sum()), 0);
-            ViewBag.budgqty = Math.Round(Convert.ToDouble(da.Select(c => c.BUD_QTY).Sum()), 0);
+            ViewBag.qtydiff = Math.Round(da.Select(c => c.BUD_QTY).Sum() - da.Select(c => c.ACT_QTY).Sum(), 0);
+            ViewBag.frtdiff = Math.Round(da.Select(c => c.BUD_FRT).Sum() - da.Select(c => c.ACT_FRT).Sum(), 0);
+            ViewBag.budgqty = Math.Round(da.Select(c => c.BUD_QTY).Sum(), 0);
 
             // Sorting by customer code interleaves the budget-only rows with the rows that have
             // sales.

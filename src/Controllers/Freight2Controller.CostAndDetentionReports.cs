@@ -116,10 +116,10 @@ namespace FreightApp.Controllers
             // The four totals are computed from the already rounded per-row values and are exposed
             // only through ViewBag, so they depend on Get_Cost_rep running in the same request as
             // the view that reads them.
-            ViewBag.frt = Math.Round(Convert.ToDouble((from c in LSTREP select c.FREIGHT).Sum()), 0);
-            ViewBag.frt_t = Math.Round(Convert.ToDouble((from c in LSTREP select c.FREIGHT_T).Sum()), 0);
-            ViewBag.other = Math.Round(Convert.ToDouble((from c in LSTREP select c.OTHERCOSTS).Sum()), 0);
-            ViewBag.det = Math.Round(Convert.ToDouble((from c in LSTREP select c.DETENTION).Sum()), 0);
+            ViewBag.frt = Math.Round((from c in LSTREP select c.FREIGHT).Sum(), 0);
+            ViewBag.frt_t = Math.Round((from c in LSTREP select c.FREIGHT_T).Sum(), 0);
+            ViewBag.other = Math.Round((from c in LSTREP select c.OTHERCOSTS).Sum(), 0);
+            ViewBag.det = Math.Round((from c in LSTREP select c.DETENTION).Sum(), 0);
 
             return LSTREP;
         }

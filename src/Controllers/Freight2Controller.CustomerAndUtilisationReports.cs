@@ -82,8 +82,8 @@ namespace FreightApp.Controllers
                 // division defined.
                 if (dvel != 0)
                 {
-                    Oexcel4.PERCNT = Math.Round(Convert.ToDouble(Oexcel4.DEL_DELAY / dvel) * 100, 2);
-                    Oexcel4.DETPERC = Math.Round(Convert.ToDouble(Oexcel4.DETNNOVEH / dvel) * 100, 2);
+                    Oexcel4.PERCNT = Math.Round(Oexcel4.DEL_DELAY / dvel * 100, 2);
+                    Oexcel4.DETPERC = Math.Round(Oexcel4.DETNNOVEH / dvel * 100, 2);
                 }
                 else
                 {
@@ -95,11 +95,11 @@ namespace FreightApp.Controllers
             // Report-wide totals are summed over the per-customer rows and handed to the view
             // through ViewBag.
             ViewBag.totveh = Math.Round(Convert.ToDouble(group.Select(c => c.NO_VEH).Sum()), 0);
-            ViewBag.totdel = Math.Round(Convert.ToDouble(group.Select(c => c.DEL_DELAY).Sum()), 0);
-            ViewBag.totdet = Math.Round(Convert.ToDouble(group.Select(c => c.DETNNOVEH).Sum()), 0);
+            ViewBag.totdel = Math.Round(group.Select(c => c.DEL_DELAY).Sum(), 0);
+            ViewBag.totdet = Math.Round(group.Select(c => c.DETNNOVEH).Sum(), 0);
             // An empty range has no vehicles, so its percentages are 0, as a row's are.
-            ViewBag.peredel = group.Count == 0 ? 0 : Math.Round(Convert.ToDouble((group.Select(c => c.DEL_DELAY).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
-            ViewBag.peredet = group.Count == 0 ? 0 : Math.Round(Convert.ToDouble((group.Select(c => c.DETNNOVEH).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100), 2);
+            ViewBag.peredel = group.Count == 0 ? 0 : Math.Round((group.Select(c => c.DEL_DELAY).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100, 2);
+            ViewBag.peredet = group.Count == 0 ? 0 : Math.Round((group.Select(c => c.DETNNOVEH).Sum()) / (group.Select(c => c.NO_VEH).Sum()) * 100, 2);
 
             return group;
         }
@@ -163,7 +163,7 @@ namespace FreightApp.Controllers
                 Oexcel3.Add(Oexcel);
                 // The total is recomputed on every pass, so after the loop it holds the sum over
                 // all rows. If there are no rows, ViewBag.empls is never set.
-                ViewBag.empls = Math.Round(Convert.ToDouble(Oexcel3.Select(c => c.EMP_LS).Sum()), 0);
+                ViewBag.empls = Math.Round(Oexcel3.Select(c => c.EMP_LS).Sum(), 0);
 
             }
             return Oexcel3;

@@ -97,8 +97,8 @@ namespace FreightApp.Controllers
 
 
 
-            ViewBag.dslcost = Math.Round(Convert.ToDouble(lsttv.Select(c => c.COST_DIE).Sum()), 0);
-            ViewBag.cntramt = Math.Round(Convert.ToDouble(lsttv.Select(c => c.CNTR_AMT).Sum()), 0);
+            ViewBag.dslcost = Math.Round(lsttv.Select(c => c.COST_DIE).Sum(), 0);
+            ViewBag.cntramt = Math.Round(lsttv.Select(c => c.CNTR_AMT).Sum(), 0);
             ViewBag.avgper = 0m;
             // With no rows or a zero contract total, the average percentage stays 0.
             if (lsttv.Select(c => c.CNTR_AMT).Sum() > 0)

@@ -126,8 +126,8 @@ namespace FreightApp.Controllers
                     }
                 }
                 // These totals are kept in ViewBag for the view, apart from the returned rows.
-                ViewBag.dslcost = Math.Round(Convert.ToDouble(diecocostList.Select(c => c.COST_DIE).Sum()), 0);
-                ViewBag.cntramt = Math.Round(Convert.ToDouble(diecocostList.Select(c => c.CNTR_AMT).Sum()), 0);
+                ViewBag.dslcost = Math.Round(diecocostList.Select(c => c.COST_DIE).Sum(), 0);
+                ViewBag.cntramt = Math.Round(diecocostList.Select(c => c.CNTR_AMT).Sum(), 0);
                 // The average is total diesel cost as a percentage of total contract amount, e.g.
                 // 6750 against 45000 gives 15.00.
                 if (diecocostList.Select(c => c.CNTR_AMT).Sum() > 0)

@@ -53,16 +53,16 @@ namespace FreightApp.Controllers
                 vr.FRT_RECOV = Math.Round(Convert.ToDouble(sales.Select(c => c.FRT_AFT_ST).Sum()),0);
                 // Short and excess are the same difference with opposite signs, and the negative one
                 // shows 0. With paid 1200 and recovered 1000, short is 200 and excess is 0.
-                vr.SHORT_RECOV = Math.Max(0, Math.Round(Convert.ToDouble(vr.FRT_PAID - vr.FRT_RECOV),0));
-                vr.EXCESS_RECOV = Math.Max(0, Math.Round( Convert.ToDouble(vr.FRT_RECOV - vr.FRT_PAID),0));
+                vr.SHORT_RECOV = Math.Max(0, Math.Round(vr.FRT_PAID - vr.FRT_RECOV,0));
+                vr.EXCESS_RECOV = Math.Max(0, Math.Round( vr.FRT_RECOV - vr.FRT_PAID,0));
                 new_obj.Add(vr);
             }
             // These totals are summed from values already rounded per row, so they can differ from
             // rounding the raw sums.
-            ViewBag.frtp = Math.Round(Convert.ToDouble(new_obj.Select(c => c.FRT_PAID).Sum()), 0);
-            ViewBag.frt_recv = Math.Round(Convert.ToDouble(new_obj.Select(c => c.FRT_RECOV).Sum()), 0);
-            ViewBag.shrcv = Math.Round(Convert.ToDouble(new_obj.Select(c => c.SHORT_RECOV).Sum()), 0);
-            ViewBag.exrcv = Math.Round(Convert.ToDouble(new_obj.Select(c => c.EXCESS_RECOV).Sum()), 0);
+            ViewBag.frtp = Math.Round(new_obj.Select(c => c.FRT_PAID).Sum(), 0);
+            ViewBag.frt_recv = Math.Round(new_obj.Select(c => c.FRT_RECOV).Sum(), 0);
+            ViewBag.shrcv = Math.Round(new_obj.Select(c => c.SHORT_RECOV).Sum(), 0);
+            ViewBag.exrcv = Math.Round(new_obj.Select(c => c.EXCESS_RECOV).Sum(), 0);
             return new_obj;
 
         }
@@ -104,8 +104,8 @@ namespace FreightApp.Controllers
                 frt.LR_NO = o.LR_NO;
                 new_obj.Add(frt);
             }
-            ViewBag.frt = Math.Round(Convert.ToDouble(new_obj.Select(c => c.FREIGHT).Sum()),0);
-            ViewBag.frt_t = Math.Round(Convert.ToDouble(new_obj.Select(c => c.FREIGHT_T).Sum()),0);
+            ViewBag.frt = Math.Round(new_obj.Select(c => c.FREIGHT).Sum(),0);
+            ViewBag.frt_t = Math.Round(new_obj.Select(c => c.FREIGHT_T).Sum(),0);
             return new_obj;
         }
 

@@ -37,7 +37,7 @@ namespace FreightApp.Controllers
                 // Guards the share calculation so an empty or zero-billed range gives 0% instead
                 // of dividing by zero.
                 if(biltot!=0)
-                    t1.PERCNT = Math.Round(Convert.ToDouble(100 * t1.BILL_AMOUNT / biltot), 2);
+                    t1.PERCNT = Math.Round(100 * t1.BILL_AMOUNT / biltot, 2);
                 else
                     t1.PERCNT = 0;
                 Blist.Add(t1);
@@ -45,9 +45,9 @@ namespace FreightApp.Controllers
 
             // Page totals add the rounded per-carrier amounts, so they can differ slightly from
             // the unrounded total used for shares.
-            ViewBag.biltot = Math.Round(Convert.ToDouble(Blist.Select(c => c.BILL_AMOUNT).Sum()), 0);
-            ViewBag.unbil = Math.Round(Convert.ToDouble(Blist.Select(c => c.UNBILL).Sum()), 0);
-            ViewBag.bil = Math.Round(Convert.ToDouble(Blist.Select(c => c.BILL_AMOUNT).Sum() - Blist.Select(c => c.UNBILL).Sum()), 0);
+            ViewBag.biltot = Math.Round(Blist.Select(c => c.BILL_AMOUNT).Sum(), 0);
+            ViewBag.unbil = Math.Round(Blist.Select(c => c.UNBILL).Sum(), 0);
+            ViewBag.bil = Math.Round(Blist.Select(c => c.BILL_AMOUNT).Sum() - Blist.Select(c => c.UNBILL).Sum(), 0);
             ViewBag.totveh = Math.Round(Convert.ToDouble(Blist.Select(c => c.NO_VEH).Sum()), 0);
             ViewBag.totdel = Math.Round(Convert.ToDouble(Blist.Select(c => c.DEL_DELAY).Sum()), 0);
             // Delay days per vehicle as a percentage: 30 days over 20 vehicles gives 150.
