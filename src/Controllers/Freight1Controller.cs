@@ -19,8 +19,7 @@ namespace FreightApp.Controllers
 
         public ActionResult TransView()
         {
-            List<TRANSINVOICE> sale = new List<TRANSINVOICE>();
-            sale = db.TRANSINVOICE.OrderByDescending(c => c.BILL_DT).Take(100).ToList();
+            List<TRANSINVOICE> sale = db.TRANSINVOICE.OrderByDescending(c => c.BILL_DT).Take(100).ToList();
 
 
             return View(sale);
@@ -29,8 +28,7 @@ namespace FreightApp.Controllers
         [HttpPost]
         public ActionResult TransView(string trans=null,DateTime? stdt=null, DateTime? endt =null)
         {
-            List<TRANSINVOICE> sale = new List<TRANSINVOICE>();
-            sale = db.TRANSINVOICE.OrderByDescending(c => c.STATUS).ToList();
+            List<TRANSINVOICE> sale = db.TRANSINVOICE.OrderByDescending(c => c.STATUS).ToList();
             ViewBag.sdt = stdt.ToString();
             ViewBag.edt = endt.ToString();
             ViewBag.trans = trans;
@@ -216,8 +214,7 @@ namespace FreightApp.Controllers
         public string dwnrep1(DateTime stdt, DateTime endt, string rep = null, string trans = null)
         {
             Freight2Controller fr2 = new Freight2Controller();
-            string a = fr2.dwnrep(stdt, endt, rep, trans);
-            return a;
+            return fr2.dwnrep(stdt, endt, rep, trans);
         }
 
 
@@ -232,8 +229,7 @@ namespace FreightApp.Controllers
 
         public string deletelr(string lrno)
         {
-            string msg;
-            msg = "Failed !!";
+            string msg = "Failed !!";
             var l = db.SALES.Where(c => c.LR_NO == lrno).ToList();
             var r = db.TRANSINVOICE.Where(c => c.LR_NO == lrno).ToList();
             if (l.Count == 0)

@@ -54,7 +54,6 @@ namespace FreightApp.Controllers
                         DIECOSTFRT.FRT_TOTAL = Convert.ToInt32(db.SALES.Where(c => c.LR_NO == t.LR_NO).Select(c => c.FREIGHT_T).Sum());
                         DIECOSTFRT.COST_DIE = 0;
                         DIECOSTFRT.COST_PER = 0;
-                        DIECOSTFRT.COST_PER = 0;
                         DIECOSTFRT.NO_BOX_QTY_T = Convert.ToInt32(t.BOX_QTY_T);
                         DIECOSTFRT.BILL_QTY_T = Convert.ToInt32(t.BILL_QTY_T);
                         diecocostList.Add(DIECOSTFRT);

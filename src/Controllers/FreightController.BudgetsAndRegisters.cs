@@ -146,8 +146,7 @@ namespace FreightApp.Controllers
             List<SALES> jjj = new List<SALES>();
             foreach (var l in yyy)
             {
-                List<SALES> ll = new List<SALES>();
-                ll = lts.Where(c => c.LR_NO == l).ToList();
+                List<SALES> ll = lts.Where(c => c.LR_NO == l).ToList();
                 jjj.AddRange(ll);
             }
 

@@ -224,8 +224,7 @@ namespace FreightApp.Controllers
         }
         public string validatedata(DataTable dt) {
 
-            string str = "";
-            str = validateMand(dt);
+            string str = validateMand(dt);
 
             var ss = validatedt(dt);
             // The two validators' results are joined with a comma and leading commas are trimmed,

@@ -163,8 +163,7 @@ namespace FreightApp.Controllers
             }
             string mony = "Apr-" + y;
             List<CONTRACT_M> CNT = db.CONTRACT_M.Where(c => c.DESTINATION == des && c.VEH_NAME == mns && c.MONTYR == mony).ToList();
-            double Bxs = 0;
-            Bxs = Convert.ToDouble(Data1.Sum(c => c.BOX_QTY));
+            double Bxs = Convert.ToDouble(Data1.Sum(c => c.BOX_QTY));
             double Mny = 0;
             string bildt = Data1.FirstOrDefault().BILL_DT;
             if (CNT.Count >= 1)

@@ -128,8 +128,7 @@ namespace FreightApp.Controllers
                     //FORMAT FOR FREIGHT NULL CALCULATION = RATE ON INVOICE /(TOTAL BOX QTY AND CONTR SERV/TOTAL CONTR MASTER AMT)
 
                     List<SALES> ss = objSal.Where(c => c.LR_NO == s.LR_NO && c.MNS_TRANSTY == s.MNS_TRANSTY && c.VENDOR == s.VENDOR && c.REF_NO == s.REF_NO).ToList();
-                    double tt = 0;
-                    tt = Convert.ToDouble(ss.Sum((c) => c.BOX_QTY));
+                    double tt = Convert.ToDouble(ss.Sum((c) => c.BOX_QTY));
 
                     List<CONTRACT_M> contm = cl.Where(c => c.DESTINATION == s.LCN_SHIP_PARTY && c.VEH_NAME == s.MNS_TRANSTY && c.MONTYR == mony).ToList();
                     // With no matching contract, cont_amt stays 0 and every item in the group gets

@@ -102,8 +102,7 @@ namespace FreightApp.Controllers
         public ActionResult Change_Pass(string op, string np, long idd)
         {
 
-            LOGIN temp;
-            temp = db.LOGIN.Find(idd);
+            LOGIN temp = db.LOGIN.Find(idd);
 
             if (temp == null || op == null || !Passwords.Verify(op, temp.PASSWORD))
             {
@@ -146,12 +145,9 @@ namespace FreightApp.Controllers
         {
             if (ModelState.IsValid)
             {
-                LOGIN temp = new LOGIN();
-                temp = login;
-                
-                temp.PASSWORD = Passwords.Hash(Passwords.First);
-                temp.FIRSTPASSWORD = temp.PASSWORD;
-                db.Entry(temp).State = System.Data.Entity.EntityState.Modified;
+                login.PASSWORD = Passwords.Hash(Passwords.First);
+                login.FIRSTPASSWORD = login.PASSWORD;
+                db.Entry(login).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("User_List");
             }
