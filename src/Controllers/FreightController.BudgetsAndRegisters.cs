@@ -30,19 +30,19 @@ namespace FreightApp.Controllers
             string status = "";
             
             int idd = Convert.ToInt16(i);
-            SETTINGS ddd=db.SETTINGS.Find(idd);
-            if (ddd != null )
+            SETTINGS setting=db.SETTINGS.Find(idd);
+            if (setting != null )
             {
-                if(ddd.VALUE=="Y"){
+                if(setting.VALUE=="Y"){
                     status = "Records can not be deleted. You need to Unlock the record to delete the data.";
                 }
                 else{
-                    string yyyr = ddd.NAME.Substring(6, ddd.NAME.Length - 6);
+                    string yyyr = setting.NAME.Substring(6, setting.NAME.Length - 6);
 
-                    List<BUDGET> vv = db.BUDGET.Where(c => c.YEAR == yyyr).ToList();
-                    db.BUDGET.RemoveRange(vv);
+                    List<BUDGET> budgets = db.BUDGET.Where(c => c.YEAR == yyyr).ToList();
+                    db.BUDGET.RemoveRange(budgets);
 
-                    db.SETTINGS.Remove(ddd);
+                    db.SETTINGS.Remove(setting);
                     int count2 = db.SaveChanges();
                     if (count2 > 0)
                     {
@@ -66,22 +66,22 @@ namespace FreightApp.Controllers
             string status = "";
 
             int idd = Convert.ToInt16(i);
-            SETTINGS ddd = db.SETTINGS.Find(idd);
-            if (ddd != null) 
+            SETTINGS setting = db.SETTINGS.Find(idd);
+            if (setting != null) 
             {
-                if (ddd.VALUE == "Y")
+                if (setting.VALUE == "Y")
                 {
-                    ddd.VALUE = "N";
+                    setting.VALUE = "N";
                 }
                 else 
                 {
-                    ddd.VALUE = "Y";
+                    setting.VALUE = "Y";
                 }
-                db.Entry(ddd).State = System.Data.Entity.EntityState.Modified;
+                db.Entry(setting).State = System.Data.Entity.EntityState.Modified;
                 int count2 = db.SaveChanges();
                 if (count2 > 0)
                 {
-                    if (ddd.VALUE == "Y")
+                    if (setting.VALUE == "Y")
                     {
                         status = "Successfully  Locked the records";
                     }
@@ -103,16 +103,16 @@ namespace FreightApp.Controllers
 
         public PartialViewResult allBudget(string mmyyy = null)
         {
-            List <SETTINGS> yore = db.SETTINGS.Where(c => c.NAME.Contains("Budget")).ToList();
-            return PartialView("_allBudget", yore);
+            List <SETTINGS> budgets = db.SETTINGS.Where(c => c.NAME.Contains("Budget")).ToList();
+            return PartialView("_allBudget", budgets);
         }
 
  
         public ViewResult Transcred()
         {
-            List<TRANSLOGIN> hvv = db.TRANSLOGIN.ToList();
+            List<TRANSLOGIN> logins = db.TRANSLOGIN.ToList();
                
-            return View("Transcred",hvv);
+            return View("Transcred",logins);
               
 
         }
@@ -142,15 +142,15 @@ namespace FreightApp.Controllers
             }
             List<string> lr = lts.Select(c => c.LR_NO).Distinct().ToList();
             List<TRANSINVOICE> tss = db.TRANSINVOICE.Where(c => lr.Contains(c.LR_NO)).OrderBy(c=>c.BILL_DT).ToList();
-            List<string> yyy = tss.Select(c => c.LR_NO).ToList();
-            List<SALES> jjj = new List<SALES>();
-            foreach (var l in yyy)
+            List<string> invoicedLrs = tss.Select(c => c.LR_NO).ToList();
+            List<SALES> invoicedSales = new List<SALES>();
+            foreach (var l in invoicedLrs)
             {
                 List<SALES> ll = lts.Where(c => c.LR_NO == l).ToList();
-                jjj.AddRange(ll);
+                invoicedSales.AddRange(ll);
             }
 
-            return PartialView("_sr_index", jjj);
+            return PartialView("_sr_index", invoicedSales);
        
         }
        

@@ -23,46 +23,46 @@ namespace FreightApp.Controllers
                 List<SALES> Data1 = db.SALES.Where(c => c.LR_NO == ls).ToList();
                 if (Data1.Count != 0)
                 {
-                    SALES TD = Data1.FirstOrDefault();
-                    TRANSINVOICE ON = new TRANSINVOICE();
-                    ON.LR_NO = TD.LR_NO;
-                    ON.BILL_DT = DateTime.ParseExact(TD.BILL_DT, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-                    ON.STATUS = TD.STATUS;
-                    ON.VENDOR = TD.VENDOR;
-                    ON.BOX_QTY_T = Data1.Select(c => c.BOX_QTY).Sum();
-                    ON.BILL_QTY_T = Data1.Select(c => c.BILL_QTY).Sum();
-                    ON.SALES_ID = TD.ID;
-                    int m = Convert.ToInt16(TD.BILL_DT.Substring(3, 2));
-                    int y = Convert.ToInt16(TD.BILL_DT.Substring(8, 2));
+                    SALES sale = Data1.FirstOrDefault();
+                    TRANSINVOICE tran = new TRANSINVOICE();
+                    tran.LR_NO = sale.LR_NO;
+                    tran.BILL_DT = DateTime.ParseExact(sale.BILL_DT, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                    tran.STATUS = sale.STATUS;
+                    tran.VENDOR = sale.VENDOR;
+                    tran.BOX_QTY_T = Data1.Select(c => c.BOX_QTY).Sum();
+                    tran.BILL_QTY_T = Data1.Select(c => c.BILL_QTY).Sum();
+                    tran.SALES_ID = sale.ID;
+                    int m = Convert.ToInt16(sale.BILL_DT.Substring(3, 2));
+                    int y = Convert.ToInt16(sale.BILL_DT.Substring(8, 2));
                     if (m < 4)
                     {
                         y--;
                     }
                     string mony = "Apr-" + y;
 
-                    var CNT = db.CONTRACT_M.Where(c => c.DESTINATION == TD.LCN_SHIP_PARTY && c.VEH_NAME == TD.MNS_TRANSTY && c.MONTYR == mony).ToList();
-                    ON.CNTR_AMT = getContract(CNT, TD.BILL_DT).AMOUNT;
-                    ON.DIST_KM = db.KM_M.Where(c => c.DESTINATION == TD.LCN_SHIP_PARTY).Select(c => c.KM).FirstOrDefault();
-                    ON.LOADABILITY = db.VEHICLE_M.Where(c => c.VEH_NAME == TD.MNS_TRANSTY).Select(c => c.LOADABILITY).FirstOrDefault();
-                    if (ON.LOADABILITY == 0 || ON.LOADABILITY == null)
+                    var CNT = db.CONTRACT_M.Where(c => c.DESTINATION == sale.LCN_SHIP_PARTY && c.VEH_NAME == sale.MNS_TRANSTY && c.MONTYR == mony).ToList();
+                    tran.CNTR_AMT = getContract(CNT, sale.BILL_DT).AMOUNT;
+                    tran.DIST_KM = db.KM_M.Where(c => c.DESTINATION == sale.LCN_SHIP_PARTY).Select(c => c.KM).FirstOrDefault();
+                    tran.LOADABILITY = db.VEHICLE_M.Where(c => c.VEH_NAME == sale.MNS_TRANSTY).Select(c => c.LOADABILITY).FirstOrDefault();
+                    if (tran.LOADABILITY == 0 || tran.LOADABILITY == null)
                     {
-                        ON.EMP_LS = 0;
+                        tran.EMP_LS = 0;
                     }
                     else
                     {
-                        ON.EMP_LS = Math.Round(Convert.ToDouble(ON.CNTR_AMT - ((ON.CNTR_AMT / Convert.ToDouble(ON.LOADABILITY)) * Convert.ToDouble(ON.BOX_QTY_T))), 0);
+                        tran.EMP_LS = Math.Round(Convert.ToDouble(tran.CNTR_AMT - ((tran.CNTR_AMT / Convert.ToDouble(tran.LOADABILITY)) * Convert.ToDouble(tran.BOX_QTY_T))), 0);
                     }
-                    ON.VENDOR = TD.VENDOR;
-                    ON.STATUS = "K";
+                    tran.VENDOR = sale.VENDOR;
+                    tran.STATUS = "K";
                     string fpe = "";
-                    if (TD.MNS_TRANSTY == "LCL") { fpe = "P"; } else if (TD.COUNTRY_KEY != "IN") { fpe = "E"; } else { fpe = "F"; }
-                    ON.FPECODE = fpe;
-                    ON.DETENTION = 0;
-                    ON.PENALTY = 0;
-                    ON.DETN_NOTE = "By System";
-                    ON.PENALTY_NOTE = "By System";
-                    ON.EMP_LS_RSN = "By System";
-                    db.TRANSINVOICE.Add(ON);
+                    if (sale.MNS_TRANSTY == "LCL") { fpe = "P"; } else if (sale.COUNTRY_KEY != "IN") { fpe = "E"; } else { fpe = "F"; }
+                    tran.FPECODE = fpe;
+                    tran.DETENTION = 0;
+                    tran.PENALTY = 0;
+                    tran.DETN_NOTE = "By System";
+                    tran.PENALTY_NOTE = "By System";
+                    tran.EMP_LS_RSN = "By System";
+                    db.TRANSINVOICE.Add(tran);
                     db.SaveChanges();
                     Result = "Success";
                 }

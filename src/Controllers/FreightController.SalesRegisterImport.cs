@@ -71,9 +71,9 @@ namespace FreightApp.Controllers
 
                 // A row whose invoice, ship-to party and material already exist in the database
                 // stops the whole import, not just that row.
-                List<SALES> lll = db.SALES.Where(c => c.REF_NO == s.REF_NO && c.SHIP_TO_PARTY == s.SHIP_TO_PARTY && c.MAT_NO == s.MAT_NO).ToList();
+                List<SALES> duplicates = db.SALES.Where(c => c.REF_NO == s.REF_NO && c.SHIP_TO_PARTY == s.SHIP_TO_PARTY && c.MAT_NO == s.MAT_NO).ToList();
 
-                if (lll.Count >= 1)
+                if (duplicates.Count >= 1)
                 {
                     msg = "Duplicate record found for invoice no. " + s.REF_NO;
                     break;
