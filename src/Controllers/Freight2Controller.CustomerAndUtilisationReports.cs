@@ -20,43 +20,43 @@ namespace FreightApp.Controllers
     {
         public List<CUSREP> Get_Cus_rep(DateTime stdt, DateTime endt)
         {
-            List<CUSREP> Oexcel2 = new List<CUSREP>();
+            List<CUSREP> rows = new List<CUSREP>();
 
             // Both ends of the date range are inclusive.
             List<TRANSINVOICE> oinvoice = db.TRANSINVOICE.Where(c => c.BILL_DT >= stdt && c.BILL_DT <= endt).ToList();
             foreach (var itm in oinvoice)
             {
-                CUSREP Oexcel1 = new CUSREP();
+                CUSREP row = new CUSREP();
                 // Invoices without a matching SALES row are still added with default fields, so
                 // they are grouped together under the default customer code.
                 SALES os = db.SALES.Find(itm.SALES_ID);
                 if(os != null)
                 { 
-                Oexcel1.CUST_CODE = os.SHIP_TO_PARTY;
-                Oexcel1.CUST_NAME = os.NAME_SHIP_PARTY;
-                    Oexcel1.DEL_DELAY =Convert.ToInt32(itm.PEN_DAYS);
-                    Oexcel1.NO_VEH = 1;
-                Oexcel1.PERCNT = 0;
+                row.CUST_CODE = os.SHIP_TO_PARTY;
+                row.CUST_NAME = os.NAME_SHIP_PARTY;
+                    row.DEL_DELAY =Convert.ToInt32(itm.PEN_DAYS);
+                    row.NO_VEH = 1;
+                row.PERCNT = 0;
                     // DETENTION is nullable, so a vehicle counts as detained only when it has a
                     // positive value.
                     if (itm.DETENTION > 0 && itm.DETENTION != null)
                     {
-                        Oexcel1.DETNNOVEH = 1;
+                        row.DETNNOVEH = 1;
                     }
                     else
                     {
-                        Oexcel1.DETNNOVEH = 0;
+                        row.DETNNOVEH = 0;
                     }
 
                 }
                 
 
-                Oexcel2.Add(Oexcel1);
+                rows.Add(row);
             }
 
             // Groups by customer code only. The name comes from the first row in each group, and
             // Vehcount is the number of invoices for that customer.
-            var Oexcel3 = (from c in Oexcel2
+            var byCustomer = (from c in rows
                            group new { c.CUST_NAME, c.DEL_DELAY, c.DETNNOVEH } by new { custcode = c.CUST_CODE } into g
                            select new
                            {
@@ -68,29 +68,29 @@ namespace FreightApp.Controllers
                                detveh1 = g.Sum(c => c.DETNNOVEH)
                            });
             List<CUSREP> group = new List<CUSREP>();
-            foreach (var item in Oexcel3)
+            foreach (var item in byCustomer)
             {
                 int dvel = item.Vehcount;
-                CUSREP Oexcel4 = new CUSREP();
-                Oexcel4.CUST_CODE = item.custcode;
-                Oexcel4.CUST_NAME = item.custname;
-                Oexcel4.DEL_DELAY = item.DelDelay;
-                Oexcel4.NO_VEH = item.Vehcount;
-                Oexcel4.DETNNOVEH = item.detveh1;
-                Oexcel4.DETPERC = item.Vehcount;
+                CUSREP customer = new CUSREP();
+                customer.CUST_CODE = item.custcode;
+                customer.CUST_NAME = item.custname;
+                customer.DEL_DELAY = item.DelDelay;
+                customer.NO_VEH = item.Vehcount;
+                customer.DETNNOVEH = item.detveh1;
+                customer.DETPERC = item.Vehcount;
                 // A group from group-by always has at least one row, so this guard keeps the
                 // division defined.
                 if (dvel != 0)
                 {
-                    Oexcel4.PERCNT = Math.Round(Oexcel4.DEL_DELAY / dvel * 100, 2);
-                    Oexcel4.DETPERC = Math.Round(Oexcel4.DETNNOVEH / dvel * 100, 2);
+                    customer.PERCNT = Math.Round(customer.DEL_DELAY / dvel * 100, 2);
+                    customer.DETPERC = Math.Round(customer.DETNNOVEH / dvel * 100, 2);
                 }
                 else
                 {
-                    Oexcel4.PERCNT = 0;
-                    Oexcel4.DETPERC = 0;
+                    customer.PERCNT = 0;
+                    customer.DETPERC = 0;
                 }
-                group.Add(Oexcel4);
+                group.Add(customer);
             }
             // Report-wide totals are summed over the per-customer rows and handed to the view
             // through ViewBag.
@@ -118,7 +118,7 @@ namespace FreightApp.Controllers
             // date first.
             List<TRANSINVOICE> ot = db.TRANSINVOICE
                 .Where(c => c.BILL_DT >= stdt && c.BILL_DT <= endt && c.FPECODE == "F" && c.EMP_LS != 0).OrderBy(c => c.BILL_DT).ToList();
-            List<VEHUTILREP> Oexcel3 = new List<VEHUTILREP>();
+            List<VEHUTILREP> rows = new List<VEHUTILREP>();
    
      
             foreach (var t in ot)
@@ -126,26 +126,26 @@ namespace FreightApp.Controllers
                 // The first SALES row for the LR number supplies the vendor and ship-to details
                 // for the row; with none they stay empty.
                 SALES oi = db.SALES.Where(c => c.LR_NO == t.LR_NO).FirstOrDefault();
-                VEHUTILREP Oexcel = new VEHUTILREP();
-                Oexcel.ID = t.ID;
-                Oexcel.VENDOR = oi?.TRANS_NAME;
-                Oexcel.VENDOR_ID = oi?.VENDOR;
+                VEHUTILREP row = new VEHUTILREP();
+                row.ID = t.ID;
+                row.VENDOR = oi?.TRANS_NAME;
+                row.VENDOR_ID = oi?.VENDOR;
                 // This date is overwritten further down by the SALES billing date, so the SALES
                 // value is what gets reported.
-                Oexcel.BILL_DT = Convert.ToString(t.BILL_DT).Substring(0, 10);
-            Oexcel.ACT_LOADED = Convert.ToInt32(t.BOX_QTY_T);
-                Oexcel.STP_CODE = oi?.SHIP_TO_PARTY;
-                Oexcel.STP_NAME = oi?.NAME_SHIP_PARTY;
-                Oexcel.STP_LCN = oi?.LCN_SHIP_PARTY;
-                Oexcel.BILL_DOC = oi?.BILLING_DOC;
-                Oexcel.BILL_DT = oi?.BILL_DT;
-                Oexcel.LOADABILITY = Convert.ToInt32(t.LOADABILITY);
-                Oexcel.EMP_LS = Math.Round(Convert.ToDouble(t.EMP_LS), 0);
-                Oexcel.EMP_LS_RSN = t.EMP_LS_RSN;
-                Oexcel.LR_NO = oi?.LR_NO;
+                row.BILL_DT = Convert.ToString(t.BILL_DT).Substring(0, 10);
+            row.ACT_LOADED = Convert.ToInt32(t.BOX_QTY_T);
+                row.STP_CODE = oi?.SHIP_TO_PARTY;
+                row.STP_NAME = oi?.NAME_SHIP_PARTY;
+                row.STP_LCN = oi?.LCN_SHIP_PARTY;
+                row.BILL_DOC = oi?.BILLING_DOC;
+                row.BILL_DT = oi?.BILL_DT;
+                row.LOADABILITY = Convert.ToInt32(t.LOADABILITY);
+                row.EMP_LS = Math.Round(Convert.ToDouble(t.EMP_LS), 0);
+                row.EMP_LS_RSN = t.EMP_LS_RSN;
+                row.LR_NO = oi?.LR_NO;
                 // Every distinct REF_NO under the same LR number is collected into one
                 // comma-separated string.
-                var Reference1 = db.SALES.Where(c => c.LR_NO == Oexcel.LR_NO).Select(c => c.REF_NO).Distinct().ToArray();
+                var Reference1 = db.SALES.Where(c => c.LR_NO == row.LR_NO).Select(c => c.REF_NO).Distinct().ToArray();
                 String Reference = "";
                 foreach (string RF in Reference1)
                 {
@@ -159,14 +159,14 @@ namespace FreightApp.Controllers
                     Reference = Reference.Substring(1, Reference.Length - 1);
                 }
                 
-                Oexcel.REFERENCE = Reference;
-                Oexcel3.Add(Oexcel);
+                row.REFERENCE = Reference;
+                rows.Add(row);
                 // The total is recomputed on every pass, so after the loop it holds the sum over
                 // all rows. If there are no rows, ViewBag.empls is never set.
-                ViewBag.empls = Math.Round(Oexcel3.Select(c => c.EMP_LS).Sum(), 0);
+                ViewBag.empls = Math.Round(rows.Select(c => c.EMP_LS).Sum(), 0);
 
             }
-            return Oexcel3;
+            return rows;
         }
 
         public PartialViewResult Dieco_rep(DateTime stdt, DateTime endt)
